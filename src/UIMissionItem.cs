@@ -1,0 +1,187 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using EnhancedUI.EnhancedScroller;
+using EnhancedUI;
+
+/// <summary>
+/// Mission row showing up to 5 stars, one per goal tier; the tier reached is the MissionComplete
+/// count.
+/// </summary>
+public class UIMissionItem : EnhancedScrollerCellView
+{
+    public Image imgBackground;
+    public Text txtTitle;
+    public Text txtDesc;
+    public Image imgIcon;
+    public Image[] imgStars;
+    public Button btnReward;
+    public Text txtReward;
+
+    private MissionData.Data data;
+    private bool clear;
+
+    public void SetData(int dataIndex, MissionData.Data data)
+    {
+        this.data = data;
+        imgBackground.sprite = SpriteManager.Instance.ListLine[dataIndex % 2];
+        imgIcon.sprite = data.type == MissionData.eType.Gem ? 
+            SpriteManager.Instance.ShopGems[0] : 
+            SpriteManager.Instance.ShopRolls[0];
+
+        var len = this.data.goals.Length;
+        // imgStars needs at least 5 entries; goals beyond 5 get no star.
+        for (int i = 0; i < 5; i++)
+            imgStars[i].gameObject.SetActive(i < len);
+
+        Check();
+    }
+
+
+    /// <summary>
+    /// The daily time mission updates its counter every fixed step, capped at 300 seconds.
+    /// </summary>
+    private void FixedUpdate()
+    {
+        if (dataIndex == 0)
+        {
+            var u = UserData.Current.MissionDaily5Min;
+            txtDesc.text = string.Format("{0}/{1} {2}", u > 300 ? 300 : u, data.goals[0], GoogleDocsLocalization.Instance.Get("second"));
+        }
+    }
+    public void Check()
+    {
+        var level = UserData.Current.MissionComplete[data.index];
+        var t = 0;
+        // Most missions read the progress counter at index minus one; the cases listed read
+        // dedicated stats instead.
+        switch (data.index)
+        {
+            case 0: t = UserData.Current.MissionDaily5Min; break;
+            case 5: t = UserData.Current.PVPWin; break;
+            case 6: t = UserData.Current.BuildingCount; break;
+            case 7: t = UserData.Current.UpgradeLevel[1]; break;
+            case 8: t = UserData.Current.UpgradeLevel[0]; break;
+            case 9: t = UserData.Current.Share; break;
+            case 10: t = UserData.Current.Mission[11]; break;
+            case 11: t = UserData.Current.LoginType == 2 ? 1 : 0; break;
+            default: t = UserData.Current.Mission[data.index - 1]; break;
+        }
+
+        var i2 = 0;
+        for (; i2 < level; i2++)
+            imgStars[i2].color = Color.white;
+
+        for (; i2 < 5; i2++)
+            imgStars[i2].color = Color.black;
+
+        // Tiers remaining: show the current goal and enable the reward once progress reaches it.
+        if (level < data.goals.Length)
+        {
+            var tmp = data.goals[level];
+            if (data.index == 0)
+            {
+                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(tmp, false));
+                txtDesc.text = string.Format("{0}/{1} {2}", t, data.goals[level], GoogleDocsLocalization.Instance.Get("second"));
+            }
+            else
+            {
+                txtTitle.text = string.Format(data.desc, tmp);
+                txtDesc.text = string.Format("{0}/{1}", t, data.goals[level]);
+            }
+            clear = t >= data.goals[level];
+
+            // Missions 9, 10 and 11 turn into an action button (share, go, login) until their goal
+            // is met; text is shifted left while the icon is hidden.
+            if (data.index == 9 || data.index == 10 || data.index == 11)
+            {
+                if(!clear)
+                {
+                    btnReward.interactable = true;
+                    switch (data.index)
+                    {
+                        case 9: txtReward.text = GoogleDocsLocalization.Instance.Get("share"); break;
+                        case 10: txtReward.text = GoogleDocsLocalization.Instance.Get("go"); break;
+                        case 11: txtReward.text = GoogleDocsLocalization.Instance.Get("login"); break;
+                    }
+                    var offsetMin = txtReward.rectTransform.offsetMin;
+                    offsetMin.x = 10;
+                    txtReward.rectTransform.offsetMin = offsetMin;
+                    imgIcon.gameObject.SetActive(false);
+                }
+                else
+                {
+                    btnReward.interactable = clear;
+                    txtReward.text = data.rewards[level].ToString();
+                    var offsetMin = txtReward.rectTransform.offsetMin;
+                    offsetMin.x = 50;
+                    txtReward.rectTransform.offsetMin = offsetMin;
+                    imgIcon.gameObject.SetActive(true);
+                }
+            }
+            else
+            {
+                btnReward.interactable = clear;
+                txtReward.text = data.rewards[level].ToString();
+            }
+        }
+        else
+        {
+            // All tiers done: show the last goal and hide the button.
+            var tmp = data.goals[level - 1];
+            if (data.index == 0)
+            {
+                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(tmp, false));
+                txtDesc.text = string.Format("{0}{1}", t, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
+            }
+            else
+            {
+                txtTitle.text = string.Format(data.desc, tmp);
+                txtDesc.text = t.ToString();
+            }
+
+            btnReward.gameObject.SetActive(false);
+            clear = true;
+        }
+    }
+
+    public void OnBtnClicked()
+    {
+        SoundManager.Instance.Play("button");
+        // An action-mission click runs the action and re-checks; it pays nothing itself.
+        if (data.index == 9 || data.index == 10 || data.index == 11)
+        {
+            if (!clear)
+            {
+                switch (data.index)
+                {
+                    case 9: OptionPopup.Instance.OnBtnShare(); break;
+                    case 10: GamePanel.Instance.OnBtnPromotion(); break;
+                    case 11: OptionPopup.Instance.OnBtnFacebookLogin(); break;
+                }
+                Check();
+                return;
+            }
+        }
+        // The reward is read at the pre-increment tier, then the tier advances.
+        var level = UserData.Current.MissionComplete[data.index];
+        UserData.Current.MissionComplete[data.index]++;
+        if (data.type == MissionData.eType.Gem)
+        {
+            UserData.Current.Gem += data.rewards[level];
+            UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"),
+                GoogleDocsLocalization.Instance.Format("get_gems", data.rewards[level]), UIMessage.eIcon.None);
+        }
+        else
+        {
+            UserData.Current.Rolls += data.rewards[level];
+            // After a roll reward the new score is sent to the server.
+            UserController.UpdateScore(new pBase(), (BaseProtocol res) => { });
+            UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("message_mission_complete"),
+                GoogleDocsLocalization.Instance.Format("get_rolls", data.rewards[level]), UIMessage.eIcon.None);
+        }
+
+        Check();
+        GamePanel.Instance.CheckQuest(-1);
+    }
+}
