@@ -43,6 +43,14 @@ public class BillingManager : MonoBehaviour
         {
             return;
         }
+
+        if (AppData.Platform == AppData.ePlatform.PlayStore)
+        {
+            AndroidInAppPurchaseManager.ActionBillingSetupFinished += OnBillingConnected;
+            AndroidInAppPurchaseManager.ActionProductPurchased += OnProductPurchased;
+            AndroidInAppPurchaseManager.ActionProductConsumed += OnProductConsumed;
+            AndroidInAppPurchaseManager.Client.Connect();
+        }
     }
 
     void OnBillingConnected(BillingResult result)
@@ -153,6 +161,10 @@ public class BillingManager : MonoBehaviour
             {
                 Belbevio.XsollaConnector.Instance.OpenPaymentVirtualCurrencyPackage(item);
             }
+        }
+        else if (AppData.Platform == AppData.ePlatform.PlayStore)
+        {
+            AndroidInAppPurchaseManager.Client.Purchase(item);
         }
     }
 

@@ -81,7 +81,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
             isMoving = false;
         };
 
-        UserDataManager.AddValueChangedHandler("key_user_building_count", (value) =>
+        UserDataManager.AddIntValueChangedHandler("key_user_building_count", (value) =>
         {
             // One extra cell is shown past the built ones, so the cell count has to be reloaded
             // whenever BuildingCount changes.

@@ -20,8 +20,8 @@ public class ExitPopup : BasePopup<ExitPopup>
         }
 
         // Starts loading the full-screen ad now so it can be ready before the player confirms.
-        if(!SSingleton<AdMob>.Instance.InterstitialIsLoaded((int)eAdmob.Adwords_FULL))
-            SSingleton<AdMob>.Instance.LoadInterstitial((int)eAdmob.Adwords_FULL);
+        if(!SSingleton<AdMob>.Instance.InterstitialIsLoaded(AdMob.QUIT))
+            SSingleton<AdMob>.Instance.LoadInterstitial(AdMob.QUIT);
     }
 
     protected override void Update()
@@ -29,7 +29,7 @@ public class ExitPopup : BasePopup<ExitPopup>
         base.Update();
 
         // Waits until the ad is no longer open and at least DELAY seconds after confirming.
-        if (exit && !SSingleton<AdMob>.Instance.InterstitialIsOpened((int)eAdmob.Adwords_FULL) && Time.time >= exitTime + DELAY)
+        if (exit && !SSingleton<AdMob>.Instance.InterstitialIsOpened(AdMob.QUIT) && Time.time >= exitTime + DELAY)
         {
             Quit();
         }

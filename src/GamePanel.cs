@@ -178,13 +178,13 @@ public class GamePanel : BasePanel
 		{
 			// Each hint hand shows at most once, guarded by its tutorial flag. The capacity hint
 			// takes priority over the dice hint.
-			if(UserData.Current.UpgradeLevel[(int)eUpgrade.Capacity] == 0
+			if(UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0
 				&& value >= 10 && !UserData.Current.Tutorials[3])
 			{
 				UserData.Current.Tutorials[3] = true;
 				imgHand[0].SetActive(true);
 			}
-			else if(UserData.Current.UpgradeLevel[(int)eUpgrade.DiceImage] == 0
+			else if(UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0
 			        && value >= 10 && !UserData.Current.Tutorials[6])
 			{
 				UserData.Current.Tutorials[6] = true;
@@ -211,7 +211,7 @@ public class GamePanel : BasePanel
 		// The displayed `score` starts at 0, so this animates the counter up to the stored money.
 		Score = UserData.Current.Money;
 
-		int diceIndex = UserData.Current.UpgradeLevel[(int)eUpgrade.DiceImage];
+		int diceIndex = UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE];
 		if(diceIndex >= GamePanel.Instance.texDice.Length)
 		{
 			GamePanel.Instance.imgDice.gameObject.SetActive(false);
@@ -273,7 +273,7 @@ public class GamePanel : BasePanel
 			    && lastPaused + 60 < TimeManager.Now)
 			{
 				Debug.Log("DraraTro: Show AdMob.QUIT");
-				AdMob.Instance.ShowInterstitial((int)AdType.QUIT, null);
+				AdMob.Instance.ShowInterstitial(AdMob.QUIT, null);
 				AppData.LastQuit = TimeManager.CurrentTime;
 				lastPaused = TimeManager.Now;
 			}
@@ -331,14 +331,14 @@ public class GamePanel : BasePanel
 		#endregion
 
 		#region Upgrade Dice
-		UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey((int)eUpgrade.DiceImage), value => 
+		UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_DICE), value => 
 		{
 			CheckQuest((int)eMission.UpgradeDice);
 		});
 		#endregion
 
 		#region Capacity
-		UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey((int)eUpgrade.Capacity), value => 
+		UserDataManager.AddIntValueChangedHandler(UserData.Current.UpgradeLevel.GetKey(UserData.UPGRADE_PLAYER), value => 
 		{
 			CheckQuest((int)eMission.Capacity);
 		});
@@ -400,9 +400,9 @@ public class GamePanel : BasePanel
 			// The rolls bonus needs no rolls left and AD_BONUS_INTERVAL past FreeRollsBonusTime.
 			// If the ad isn't loaded yet, loading is requested so a later tick can show the
 			// button.
-			if (time >= UserData.Current.FreeRollsBonusTime + AD_BONUS_INTERVAL && !AdMob.Instance.InterstitialIsOpened((int)AdType.BONUS) && UserData.Current.Rolls == 0)
+			if (time >= UserData.Current.FreeRollsBonusTime + AD_BONUS_INTERVAL && !AdMob.Instance.InterstitialIsOpened(AdMob.VIDEO) && UserData.Current.Rolls == 0)
 			{
-				if (AdMob.Instance.InterstitialIsLoaded((int)AdType.BONUS))
+				if (AdMob.Instance.InterstitialIsLoaded(AdMob.VIDEO))
 				{
 					// Refills to AD_BONUS_COUNT uses only after the previous batch is spent.
 					if (UserData.Current.FreeRollsBonusCount == 0)
@@ -412,7 +412,7 @@ public class GamePanel : BasePanel
 					typeAdBonus = AdPopup.eType.Rolls;
 				}
 				else
-					AdMob.Instance.LoadInterstitial((int)AdType.BONUS);
+					AdMob.Instance.LoadInterstitial(AdMob.VIDEO);
 			}
 			else if (!TutorialPopup.Instance.IsTutorial && Score < AD_BONUS_MONEY_LIMIT)
 			{
@@ -422,7 +422,7 @@ public class GamePanel : BasePanel
 			}
 		}
 		else if ((typeAdBonus == AdPopup.eType.Money && Score >= AD_BONUS_MONEY_LIMIT)
-			|| (typeAdBonus == AdPopup.eType.Rolls && (UserData.Current.Rolls > 0 || !AdMob.Instance.InterstitialIsLoaded((int)AdType.BONUS))))
+			|| (typeAdBonus == AdPopup.eType.Rolls && (UserData.Current.Rolls > 0 || !AdMob.Instance.InterstitialIsLoaded(AdMob.VIDEO))))
 			btnAdBonus.gameObject.SetActive(false);
 	}
 
@@ -682,7 +682,7 @@ public class GamePanel : BasePanel
 	public Toggle btnAuto;
 	public void OnBtnAuto(bool isOn)
 	{
-		if (isOn && UIDice.Instance.State == UIDice.STATE.IDLE)
+		if (isOn && UIDice.Instance.State == UIDice.eDiceState.Idle)
 		{
 			if (UserData.Current.Rolls > 0)
 			{
@@ -692,7 +692,7 @@ public class GamePanel : BasePanel
 			else
 				UIDice.ShowNotEnoughRolls();
 		}
-		Instance.imgHand[(int)eHands.ROLL].SetActive(false);
+		Instance.imgHand[HAND_2].SetActive(false);
 	}
 
 	public void AutoRoll()
@@ -700,7 +700,7 @@ public class GamePanel : BasePanel
 		// Auto-roll only fires when no ad, popup or battle panel is showing and the dice are idle.
 		// With no rolls left it switches itself off.
 		if (btnAuto.isOn && AdMob.Instance.IsVideoClosed && !AdMob.Instance.InterstitialIsOpened()
-			&& UIDice.Instance.State == UIDice.STATE.IDLE
+			&& UIDice.Instance.State == UIDice.eDiceState.Idle
 				&& !PVPAdPopup.Instance.Visible
 				&& !AdPopup.Instance.Visible && !PVPPanel.Instance.Visible && !CouponPopup.Instance.Visible)
 		{

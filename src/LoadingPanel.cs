@@ -64,7 +64,7 @@ public class LoadingPanel : MonoBehaviour
         IgaworksManager.FirstTimeExperience("BI", string.Empty);
         IgaworksManager.Retention("BI", string.Empty);
 
-        OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER");
+        OneSignal.StartInit("YOUR_ONESIGNAL_APP_ID", "YOUR_GOOGLE_PROJECT_NUMBER", OnNotificationOpened);
 
         if (onNotification != null)
             onNotification();
@@ -74,6 +74,16 @@ public class LoadingPanel : MonoBehaviour
 
         Debug.Log("DK: FN START");
         Debug.Log("DK: " + IsLogout);
+    }
+
+    /// <summary>
+    /// An opened push keeps its data for GamePanel, which grants it on onNotification.
+    /// </summary>
+    private static void OnNotificationOpened(Dictionary<string, object> data)
+    {
+        AppData.notification = data;
+        if (onNotification != null)
+            onNotification();
     }
 
     private void Update()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Towerkings;
 
 [RequireComponent (typeof(Text))]
 public class LocalizedText : MonoBehaviour {

@@ -26,7 +26,7 @@ public class MessagePopup : BasePopup<MessagePopup>
         SSingleton<MessagePopup>.Instance.ShowMessage(message, eButtonStyle.OK, onOK, null);
     }
 
-    static public void Show(string message, eButtonStyle style, EventHandler onOK, EventHandler onCancel)
+    static public void Show(string message, eButtonStyle style, EventHandler onOK, EventHandler onCancel = null)
     {
         SSingleton<MessagePopup>.Instance.ShowMessage(message, style, onOK, onCancel);
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Towerkings;
 
 /// <summary>
 /// Static wrapper around the OneWay SDK; the instance getter follows the same find-or-create

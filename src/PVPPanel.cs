@@ -165,7 +165,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 		double total = UserData.Current.Money;
 
 		MessagePopup.Show(GoogleDocsLocalization.Instance.Format("message_allin", SoldeFen.Utils.ToMetricPrefixString(total)),
-			SoldeFen.MessagePopup.eButtonStyle.OKCancel, () =>
+			MessagePopup.eButtonStyle.OKCancel, () =>
 			{
 				btnAllIn.interactable = false;
 				reward = total;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections;
 using System.Collections.Generic;
 
-using eNetTcp;
 
 /// <summary>
 /// Token that hops around the looped board; one instance is exposed through Instance, set in Awake.

@@ -145,8 +145,8 @@ public class UIDice : MonoBehaviour
 
         if (UserData.Current.Rolls == 0)
         {
-            if(!AdMob.Instance.InterstitialIsLoaded(AdMob.eInterstitial.Rolls))
-                AdMob.Instance.LoadInterstitial(AdMob.eInterstitial.Rolls);
+            if(!AdMob.Instance.InterstitialIsLoaded(AdMob.VIDEO))
+                AdMob.Instance.LoadInterstitial(AdMob.VIDEO);
             ShowNotEnoughRolls();
             return;
         }

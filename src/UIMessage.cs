@@ -25,6 +25,16 @@ public class UIMessage : SSingleton<UIMessage>
 
     private float showTime;
 
+    public enum eIcon
+    {
+        None,
+    }
+
+    public enum eType
+    {
+        OK,
+    }
+
     private void Awake()
     {
         rtm = transform as RectTransform;
@@ -57,6 +67,16 @@ public class UIMessage : SSingleton<UIMessage>
         {
             showTime = 0f;
         }
+    }
+
+    public void Show(string title, string message, eIcon icon)
+    {
+        Show(title, message);
+    }
+
+    public void Show(string title, string message, eType type)
+    {
+        Show(title, message);
     }
 
     /// <summary>

@@ -49,24 +49,31 @@ public class UIMissionItem : EnhancedScrollerCellView
             txtDesc.text = string.Format("{0}/{1} {2}", u > 300 ? 300 : u, data.goals[0], GoogleDocsLocalization.Instance.Get("second"));
         }
     }
+    /// <summary>
+    /// Progress of a mission, also read by MissionPopup.Check.
+    /// </summary>
+    public static int Progress(int index)
+    {
+        // Most missions read the progress counter at index minus one; the cases listed read
+        // dedicated stats instead.
+        switch (index)
+        {
+            case 0: return UserData.Current.MissionDaily5Min;
+            case 5: return UserData.Current.PVPWin;
+            case 6: return UserData.Current.BuildingCount;
+            case 7: return UserData.Current.UpgradeLevel[1];
+            case 8: return UserData.Current.UpgradeLevel[0];
+            case 9: return UserData.Current.Share;
+            case 10: return UserData.Current.Mission[11];
+            case 11: return UserData.Current.LoginType == 2 ? 1 : 0;
+            default: return UserData.Current.Mission[index - 1];
+        }
+    }
+
     public void Check()
     {
         var level = UserData.Current.MissionComplete[data.index];
-        var t = 0;
-        // Most missions read the progress counter at index minus one; the cases listed read
-        // dedicated stats instead.
-        switch (data.index)
-        {
-            case 0: t = UserData.Current.MissionDaily5Min; break;
-            case 5: t = UserData.Current.PVPWin; break;
-            case 6: t = UserData.Current.BuildingCount; break;
-            case 7: t = UserData.Current.UpgradeLevel[1]; break;
-            case 8: t = UserData.Current.UpgradeLevel[0]; break;
-            case 9: t = UserData.Current.Share; break;
-            case 10: t = UserData.Current.Mission[11]; break;
-            case 11: t = UserData.Current.LoginType == 2 ? 1 : 0; break;
-            default: t = UserData.Current.Mission[data.index - 1]; break;
-        }
+        var t = Progress(data.index);
 
         var i2 = 0;
         for (; i2 < level; i2++)

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using wwwChat;
 
 //  httpで送受信する protocolの データなんよ
 
@@ -29,7 +28,7 @@ public class pUser
         UserID = UserData.Current.ID;
         Locale = UserData.Current.Locale;
         GoogleID = UserData.Current.GoogleID;
-        if (UserData.Current.LoginType == (int)AndroidProtocol.LoginType.Google)
+        if (UserData.Current.LoginType == UserData.LOGIN_GOOGLE)
             PictureURL = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.iconImageUrl;
 
         FacebookID = UserData.Current.FacebookID;

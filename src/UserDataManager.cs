@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using Towerkings;
 
 /// <summary>
 /// The back key closes the topmost open popup in a fixed order; on scene 0 it checks only the
@@ -120,6 +119,7 @@ public class AppData {
 		TStore,
 		AppStore,
 		Standalone,
+		Xsolla,
 	}
 
 	public const string SERVER_URL = "https://game-server.example/";
@@ -170,10 +170,12 @@ public class AppData {
 
 
 	/// <summary>
-	/// SERVER_URL ends in a slash, so post should not start with one.
+	/// The server is GAME_SERVER_URL when that environment variable is set, else SERVER_URL; it
+	/// ends in a slash, so post should not start with one.
 	/// </summary>
 	public static string ServerURL (string post) {
-		return string.Format ("{0}{1}", SERVER_URL, post);
+		string server = System.Environment.GetEnvironmentVariable ("GAME_SERVER_URL");
+		return string.Format ("{0}{1}", string.IsNullOrEmpty (server) ? SERVER_URL : server, post);
 	}
 
 	public static string ServerURL (string server, string post) {
@@ -219,5 +221,120 @@ public class AppData {
 	public static long EventPopup {
 		get { return UserDataManager.GetLong (KEY_EVENT_POPUP, 0); }
 		set { UserDataManager.SetLong (KEY_EVENT_POPUP, value); }
+	}
+}
+
+/// <summary>
+/// Typed saved values over SecurityPlayerPrefs, with a read cache; every SetInt of a key runs its
+/// handlers, also when the value is unchanged.
+/// </summary>
+public class UserDataManager {
+
+	private static Dictionary<string, object> cache = new Dictionary<string, object> ();
+	private static Dictionary<string, UserData.OnIntValueChanged> handlers = new Dictionary<string, UserData.OnIntValueChanged> ();
+
+	/// <summary>
+	/// Keys of an indexed value, e.g. format "key_user_mission_{0:00}" and index 3 give
+	/// "key_user_mission_03".
+	/// </summary>
+	public class _Value<T> {
+		private string format;
+		private T defaultValue;
+
+		public _Value (string format, T defaultValue) {
+			this.format = format;
+			this.defaultValue = defaultValue;
+		}
+
+		public string GetKey (int i) {
+			return string.Format (format, i);
+		}
+
+		public T this [int i] {
+			get { return Get (GetKey (i), defaultValue); }
+			set { Set (GetKey (i), value); }
+		}
+	}
+
+	public class _Int : _Value<int> {
+		public _Int (string format, int defaultValue) : base (format, defaultValue) { }
+	}
+
+	public class _Long : _Value<long> {
+		public _Long (string format, long defaultValue) : base (format, defaultValue) { }
+	}
+
+	public class _Bool : _Value<bool> {
+		public _Bool (string format, bool defaultValue) : base (format, defaultValue) { }
+	}
+
+	private static T Get<T> (string key, T defaultValue) {
+		object value;
+		if (!cache.TryGetValue (key, out value) || !(value is T))
+			cache[key] = value = SecurityPlayerPrefs.Get (key, defaultValue);
+		return (T)value;
+	}
+
+	private static void Set<T> (string key, T value) {
+		SecurityPlayerPrefs.Set (key, value);
+		cache[key] = value;
+
+		UserData.OnIntValueChanged handler;
+		if (!(value is int) || !handlers.TryGetValue (key, out handler) || handler == null)
+			return;
+		foreach (UserData.OnIntValueChanged h in handler.GetInvocationList ()) {
+			// Handlers of destroyed objects (an earlier scene) are dropped instead of run.
+			if (h.Target is UnityEngine.Object && (UnityEngine.Object)h.Target == null)
+				handlers[key] -= h;
+			else
+				h ((int)(object)value);
+		}
+	}
+
+	public static int GetInt (string key, int defaultValue) { return Get (key, defaultValue); }
+	public static void SetInt (string key, int value) { Set (key, value); }
+	public static long GetLong (string key, long defaultValue) { return Get (key, defaultValue); }
+	public static void SetLong (string key, long value) { Set (key, value); }
+	public static float GetFloat (string key, float defaultValue) { return Get (key, defaultValue); }
+	public static void SetFloat (string key, float value) { Set (key, value); }
+	public static double GetDouble (string key, double defaultValue) { return Get (key, defaultValue); }
+	public static void SetDouble (string key, double value) { Set (key, value); }
+	public static bool GetBool (string key, bool defaultValue) { return Get (key, defaultValue); }
+	public static void SetBool (string key, bool value) { Set (key, value); }
+	public static string GetString (string key, string defaultValue) { return Get (key, defaultValue); }
+	public static void SetString (string key, string value) { Set (key, value); }
+
+	public static void AddIntValueChangedHandler (string key, UserData.OnIntValueChanged handler) {
+		UserData.OnIntValueChanged current;
+		handlers.TryGetValue (key, out current);
+		handlers[key] = current + handler;
+	}
+
+	/// <summary>
+	/// Needed after values are written with SecurityPlayerPrefs.SetRawValue.
+	/// </summary>
+	public static void ClearCache () {
+		cache.Clear ();
+	}
+
+	public static void Reset () {
+		SecurityPlayerPrefs.DeleteAll ();
+		cache.Clear ();
+	}
+
+	public static string GetUniqueID () {
+		return SystemInfo.deviceUniqueIdentifier;
+	}
+
+	public static string GetCountryCode () {
+		return System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
+	}
+
+	/// <summary>
+	/// Six hex digits from a hash of the unique id, the same on every start.
+	/// </summary>
+	public static string GetUniqueCode () {
+		byte[] hash = System.Security.Cryptography.MD5.HashData (System.Text.Encoding.UTF8.GetBytes (GetUniqueID ()));
+		return System.Convert.ToHexString (hash, 0, 3);
 	}
 }

@@ -1,0 +1,68 @@
+// Replacement for the ANMiniJSON library: plain objects (dictionaries, lists, strings, numbers, bools) to and from JSON over System.Text.Json.
+using System.Collections.Generic;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+
+namespace ANMiniJSON
+{
+    public static class Json
+    {
+        private static readonly JsonSerializerOptions options = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+
+        /// <summary>
+        /// Objects become Dictionary&lt;string, object&gt;, arrays List&lt;object&gt;, whole numbers
+        /// long, other numbers double. Null for null or malformed text.
+        /// </summary>
+        public static object Deserialize(string json)
+        {
+            if (json == null)
+                return null;
+            try
+            {
+                using (JsonDocument document = JsonDocument.Parse(json))
+                {
+                    return ToObject(document.RootElement);
+                }
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+        }
+
+        public static string Serialize(object obj)
+        {
+            return JsonSerializer.Serialize(obj, options);
+        }
+
+        private static object ToObject(JsonElement element)
+        {
+            switch (element.ValueKind)
+            {
+                case JsonValueKind.Object:
+                    Dictionary<string, object> dictionary = new Dictionary<string, object>();
+                    foreach (JsonProperty property in element.EnumerateObject())
+                        dictionary[property.Name] = ToObject(property.Value);
+                    return dictionary;
+                case JsonValueKind.Array:
+                    List<object> list = new List<object>();
+                    foreach (JsonElement item in element.EnumerateArray())
+                        list.Add(ToObject(item));
+                    return list;
+                case JsonValueKind.String:
+                    return element.GetString();
+                case JsonValueKind.Number:
+                    long number;
+                    if (element.TryGetInt64(out number))
+                        return number;
+                    return element.GetDouble();
+                case JsonValueKind.True:
+                    return true;
+                case JsonValueKind.False:
+                    return false;
+                default:
+                    return null;
+            }
+        }
+    }
+}
