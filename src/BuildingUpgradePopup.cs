@@ -66,6 +66,8 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 		{
 			// Collects income at the old level before the level changes.
 			BuildingPanel.Instance.Collect(false);
+			// Charges the shown price before Refresh moves it to the next level.
+			GamePanel.Instance.Score -= price;
 
 			UserData.Current.BuildingLevel[data.index]++;
 			data.level++;
@@ -76,9 +78,6 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 			Refresh();
 			
 			SoundManager.Instance.Play("construct");
-			// Charges the price from the upgrade that just happened; Refresh has already moved the
-			// cached price to the next level.
-			GamePanel.Instance.Score -= price;
 
 			if(data.level >= 99)
 			{

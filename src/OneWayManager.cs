@@ -31,7 +31,8 @@ public class OneWayManager : MonoBehaviour {
 
 		// The same publish id is passed for both of the first two arguments.
 		OneWaySDK.init(AppData.ONEWAY_PUBLISH_ID, AppData.ONEWAY_PUBLISH_ID, is_test_mode_);
-		// Calling Init twice adds each handler twice, so finish callbacks would fire twice.
+		// The finish handler is removed first, as each loading screen calls Init again.
+		OneWaySDK.onOneWaySDKDidFinishEvent -= EventOnOneWaySDKDidFinish;
 		OneWaySDK.onOneWaySDKReadyEvent += EventOnOneWaySDKReady;
 		OneWaySDK.onOneWaySDKDidStartEvent += EventOnOneWaySDKDidStart;
 		OneWaySDK.onOneWaySDKDidFinishEvent += EventOnOneWaySDKDidFinish;

@@ -76,7 +76,7 @@ public class OptionPopup : BasePopup<OptionPopup>
 		UserData.Current.PushMessage = !isOn;
 		// Turning pushes off clears the scheduled roll push id as well as all local notifications;
 		// turning them on rebuilds them.
-		if (!isOn)
+		if (isOn)
 		{
 			UserData.Current.PushIdRolls = -1;
 			AndroidNotificationManager.Instance.CancelAllLocalNotifications();

@@ -100,7 +100,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 
 		// The default stake is 10% of the score, rounded up, so a score of 25 bets 3 and any
 		// positive score bets at least 1.
-		reward = System.Math.Ceiling(GamePanel.Instance.Score * 0.1f);
+		reward = System.Math.Ceiling(GamePanel.Instance.Score / 10);
 
 		safes.interactable = true;
 		btnClose.interactable = true;
