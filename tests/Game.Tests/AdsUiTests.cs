@@ -36,13 +36,13 @@ public class AdsUiTests : GameTest
         Until(() => game.Logged("XSolla result:FAILED").Count > 0, 600);
         var xsolla = XsollaConnector.Instance;
         xsolla.ParseVirtualCurrency("{\"default_currency\":\"USD\",\"packets\":{\"USD\":[" +
-            "{\"id\":7,\"sku\":\"towerkings_gem_30\",\"amount\":30,\"price\":0.99,\"enabled\":\"true\"}," +
-            "{\"id\":8,\"sku\":\"towerkings_gem_55\",\"amount\":55,\"price\":1.99,\"enabled\":\"false\"}]}}");
+            "{\"id\":7,\"sku\":\"" + ShopPopup.ITEMS[0] + "\",\"amount\":30,\"price\":0.99,\"enabled\":\"true\"}," +
+            "{\"id\":8,\"sku\":\"" + ShopPopup.ITEMS[1] + "\",\"amount\":55,\"price\":1.99,\"enabled\":\"false\"}]}}");
         Assert.Equal("USD", xsolla.default_currency_);
         Assert.Equal(2, xsolla.vc_packages_.Count);
-        var pack = xsolla.vc_packages_["towerkings_gem_30"];
+        var pack = xsolla.vc_packages_[ShopPopup.ITEMS[0]];
         Assert.Equal((7, 30, 0.99f, true), (pack.id_, pack.amount_, pack.price_, pack.enabled_));
-        Assert.False(xsolla.vc_packages_["towerkings_gem_55"].enabled_);
+        Assert.False(xsolla.vc_packages_[ShopPopup.ITEMS[1]].enabled_);
     }
 
     [Fact]

@@ -151,11 +151,12 @@ public class MenuTests : GameTest
         Assert.Equal(Utils.ToMetricPrefixString(User.Money), profile.txtMoney.text);
         Assert.Equal(User.BuildingCount.ToString(), profile.txtBuilding.text);
 
-        string shot = Path.Combine(Engine.DataPath, "towerkings.png");
-        File.Delete(shot);
+        foreach (string old in Directory.GetFiles(Engine.DataPath, "*.png"))
+            File.Delete(old);
         profile.OnBtnShare();
         Assert.True(SharePopup.Instance.Visible);
-        Until(() => File.Exists(shot));
+        Until(() => Directory.GetFiles(Engine.DataPath, "*.png").Length == 1);
+        string shot = Directory.GetFiles(Engine.DataPath, "*.png")[0];
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, File.ReadAllBytes(shot).Take(4));
         int mark = game.Mark, record = User.ShareRecord;
         SharePopup.Instance.OnBtnOK();
