@@ -21,7 +21,6 @@ using UnityEngine.UI;
 public static class Program
 {
     static readonly ConcurrentQueue<string> input = new ConcurrentQueue<string>();
-    static readonly string[] SCENES = { "Loading", "Main", "Splash" };
     static double waitUntil;
     static bool quit;
 
@@ -215,7 +214,7 @@ public static class Program
             var visible = b.GetType().GetProperty("Visible");
             return visible != null ? (bool)visible.GetValue(b) : b.GetType().Name.EndsWith("Panel");
         }).Select(b => b.GetType().Name);
-        Console.WriteLine($"== {SCENES[SceneManager.GetActiveScene().buildIndex]} at {Time.time:0.00} s; open: {string.Join(", ", open)}");
+        Console.WriteLine($"== {SceneManager.GetActiveScene().name} at {Time.time:0.00} s; open: {string.Join(", ", open)}");
         foreach (var group in active.Select(g => (g, value: Value(g))).Where(p => p.value != null).GroupBy(p => p.g.transform.parent))
         {
             string parent = group.Key == null ? "" : Path(group.Key.gameObject) + ": ";

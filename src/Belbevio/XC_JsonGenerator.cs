@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using System.Text.Json;
+using ANMiniJSON;
 
 namespace Belbevio
 {
@@ -65,7 +65,7 @@ namespace Belbevio
 					{ "virtual_currency", new Dictionary<string, object>() { { "quantity", vc_.quantity } } }
 				};
 			}
-			return JsonSerializer.Serialize(_json);
+			return Json.Serialize(_json);
 		}
 
 		/// <summary>

@@ -110,6 +110,13 @@ public sealed class Server : IDisposable
         context.Response.Close();
     }
 
+    const int LoginGoogle = 3;
+
+    static string NewId()
+    {
+        return Guid.NewGuid().ToString("N").Substring(0, 10);
+    }
+
     object Answer(string path, Request request)
     {
         User sent = Fix(request.User);
@@ -118,13 +125,13 @@ public sealed class Server : IDisposable
         {
             case "user/signup":
             case "user/login":
-                user = sent.LoginType == 3 && sent.GoogleID.Length > 0
+                user = sent.LoginType == LoginGoogle && sent.GoogleID.Length > 0
                     ? users.Values.FirstOrDefault(u => u.GoogleID == sent.GoogleID)
                     : users.GetValueOrDefault(sent.UserID);
                 if (user == null)
                 {
                     user = sent;
-                    user.UserID = Guid.NewGuid().ToString("N").Substring(0, 10);
+                    user.UserID = NewId();
                     users[user.UserID] = user;
                 }
                 break;
@@ -132,7 +139,7 @@ public sealed class Server : IDisposable
             case "user/update":
             case "user/update/score":
                 if (user.UserID.Length == 0)
-                    user.UserID = Guid.NewGuid().ToString("N").Substring(0, 10);
+                    user.UserID = NewId();
                 users[user.UserID] = user;
                 break;
 
@@ -141,7 +148,7 @@ public sealed class Server : IDisposable
 
             case "user/exist":
                 string id = request.UserID ?? "";
-                bool found = request.LoginType == 3 ? id.Length > 0 && users.Values.Any(u => u.GoogleID == id) : users.ContainsKey(id);
+                bool found = request.LoginType == LoginGoogle ? id.Length > 0 && users.Values.Any(u => u.GoogleID == id) : users.ContainsKey(id);
                 return new { Valid = true, Version = "3", Tick = DateTime.UtcNow.Ticks, request.LoginType, UserID = id, IsNew = !found };
 
             case "user/coupon":

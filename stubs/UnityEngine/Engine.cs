@@ -563,13 +563,7 @@ namespace UnityEngine
         {
             if (ReferenceEquals(original, null))
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            var src = original as GameObject ?? (original as Component)?.go;
-            if (src == null)
-            {
-                var o = original.ShallowCopy();
-                o.objName = original.objName + "(Clone)";
-                return o;
-            }
+            var src = original as GameObject ?? ((Component)original).go;
             var map = new Dictionary<Object, Object>();
             var copy = CloneTree(src, null, map);
             copy.objName += "(Clone)";
@@ -741,6 +735,8 @@ namespace UnityEngine.SceneManagement
         internal Engine.SceneEntry entry;
 
         public int buildIndex { get { return entry != null ? entry.index : -1; } }
+
+        public string name { get { return entry != null ? entry.name : null; } }
     }
 
     public static class SceneManager

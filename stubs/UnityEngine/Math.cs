@@ -241,12 +241,10 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
     }
 
-    /// <summary>One shared generator for the game and the engine stand-in; InitState reseeds it.</summary>
+    /// <summary>One shared generator for the game and the engine stand-in.</summary>
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         public static float value { get { return (float)rng.NextDouble(); } }
 

@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-        internal Object ShallowCopy() { return (Object)MemberwiseClone(); }
-
         public static Object Instantiate(Object original) { return Engine.Instantiate(original); }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original); }

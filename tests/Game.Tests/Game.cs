@@ -127,6 +127,7 @@ public sealed class Game : IDisposable
     public void Dispose()
     {
         server.Dispose();
+        Directory.Delete(Engine.DataPath, true);
     }
 }
 

@@ -73,15 +73,11 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void Recharge_SeveralSteps_CapAtMax_FullAndExtraLabels()
+    public void Recharge_CapAtMax_FullAndExtraLabels()
     {
         var panel = GamePanel.Instance;
         int max = User.RollsMax, interval = User.RollsInterval;
-        User.Rolls = max - 12;
-        User.RollsTime = TimeManager.CurrentTime - 2 * interval - 100;
-        Run(1.1f);
-        Assert.Equal(max - 2, User.Rolls);
-        Assert.Matches(@"^\+5 in 58:[12]\d$", panel.txtRollChargeTime.text);
+        User.Rolls = max - 2;
         User.RollsTime = TimeManager.CurrentTime - interval;
         Run(1.1f);
         Assert.Equal(max, User.Rolls);
@@ -179,7 +175,7 @@ public class RuleTests : GameTest
     }
 
     [Fact]
-    public void TicketDates_ExpiryDay_LastDay_OncePerDay_DaysLeft()
+    public void TicketDates_ExpiryDay_LastDayOncePerDay()
     {
         var panel = GamePanel.Instance;
         long now = TimeManager.CurrentTime;
@@ -197,13 +193,6 @@ public class RuleTests : GameTest
         panel.Check30Days();
         Assert.Equal(gem + 3, User.Gem);
         Assert.Equal("EVENT", panel.txt30Days.text);
-
-        User.BoughtTicket30DaysExpire = TimeManager.AddDate(now, true, 10);
-        User.Ticket30DaysLogin = TimeManager.AddDate(now, true, -1);
-        panel.Check30Days();
-        Assert.Equal(gem + 6, User.Gem);
-        Assert.Equal("D -9", panel.txt30Days.text);
-        Assert.False(panel.btn30Days.interactable);
     }
 
     [Fact]

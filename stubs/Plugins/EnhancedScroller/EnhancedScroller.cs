@@ -19,7 +19,6 @@ namespace EnhancedUI.EnhancedScroller
 
     public class EnhancedScrollerCellView : MonoBehaviour
     {
-        public int cellIndex;
         public int dataIndex;
 
         public virtual void RefreshCellView()
@@ -84,7 +83,6 @@ namespace EnhancedUI.EnhancedScroller
             for (int i = 0; i < count; i++)
             {
                 EnhancedScrollerCellView cell = Delegate.GetCellView(this, i, i);
-                cell.cellIndex = i;
                 cell.dataIndex = i;
                 active.Add(cell);
             }

@@ -25,7 +25,7 @@ public class GoogleDocsLocalization
 
     private GoogleDocsLocalization()
     {
-        List<string[]> rows = GoogleDocAPI.Rows("Localization");
+        List<string[]> rows = GoogleDocAPI.Rows(AppData.DOCS_LOCALIZATION);
         for (int i = 1; i < rows.Count; i++)
             texts[rows[i][0]] = rows[i].Length > 1 ? rows[i][1] : string.Empty;
     }

@@ -6,13 +6,11 @@ public static class OneSignal
 {
     public delegate void NotificationOpened(Dictionary<string, object> data);
 
-    private static bool initialised;
     private static bool subscribed = true;
     private static NotificationOpened onOpened;
 
     public static void StartInit(string appId, string googleProjectNumber, NotificationOpened onOpened = null)
     {
-        initialised = true;
         OneSignal.onOpened = onOpened;
         Debug.Log("OneSignal init (stand-in)");
     }
@@ -24,14 +22,14 @@ public static class OneSignal
     }
 
     /// <summary>
-    /// Host hook: the player opens a push carrying data. Runs the opened handler when initialised
-    /// and subscribed.
+    /// Host hook: the player opens a push carrying data. Runs the opened handler given at init
+    /// while subscribed.
     /// </summary>
     public static void Deliver(Dictionary<string, object> data)
     {
-        if (initialised && subscribed && onOpened != null)
+        if (subscribed && onOpened != null)
             onOpened(data);
         else
-            Debug.Log("OneSignal: push not delivered (not initialised, no handler or unsubscribed)");
+            Debug.Log("OneSignal: push not delivered (no handler or unsubscribed)");
     }
 }

@@ -7,8 +7,6 @@ public class AndroidNotificationManager : Singleton<AndroidNotificationManager>
 {
     public class LocalNotification
     {
-        public int Id;
-        public string Title;
         public string Message;
         public int Seconds;
     }
@@ -29,8 +27,8 @@ public class AndroidNotificationManager : Singleton<AndroidNotificationManager>
     /// </summary>
     public int ScheduleLocalNotification(string title, string message, int seconds)
     {
-        scheduled.Add(new LocalNotification { Id = ++lastId, Title = title, Message = message, Seconds = seconds });
-        Debug.Log(string.Format("Local notification {0} in {1} s: {2}", lastId, seconds, message));
+        scheduled.Add(new LocalNotification { Message = message, Seconds = seconds });
+        Debug.Log(string.Format("Local notification {0} in {1} s: {2}", ++lastId, seconds, message));
         return lastId;
     }
 
