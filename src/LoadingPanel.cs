@@ -157,7 +157,6 @@ public class LoadingPanel : MonoBehaviour
         }
 
         Debug.Log("DK: FN Init");
-        OnBtnClicked(2);
     }
 
 
@@ -197,6 +196,7 @@ public class LoadingPanel : MonoBehaviour
                 buttons.SetActive(true);
             else
                 GPGSConnect();
+            OnBtnClicked(2);
         }
 
         // Cleared after every pass, so the flag only affects a single run of this method.

@@ -35,7 +35,10 @@ public class MissionPopup : BasePopup<MissionPopup>, IEnhancedScrollerDelegate
         UserData.Current.MissionDaily5Min++;
 
         if (Check((int)eMission.Daily))
+        {
             GamePanel.Instance.CheckQuest((int)eMission.Daily);
+            CheckAchievements();
+        }
     }
 
     /// <summary>

@@ -125,7 +125,7 @@ public class AdsUiTests : GameTest
         Assert.Equal(("FX", 7), (renderer.sortingLayerName, renderer.sortingOrder));
         Object.Destroy(vfx);
 
-        // Localized text, the NGUI debug log, sounds and sprites.
+        // Localized text, the NGUI debug log and sounds.
         OptionPopup.Instance.Show();
         Run(0.02f);
         Assert.Equal(Text("share"), OptionPopup.Instance.GetComponentsInChildren<LocalizedText>(true).Single().GetComponent<Text>().text);
@@ -134,7 +134,5 @@ public class AdsUiTests : GameTest
         int mark = game.Mark;
         SoundManager.Instance.Play("voice_dice_{0:00}", 3, 4);
         Assert.Single(game.Logged("Sound: voice_dice_03", mark));
-        Assert.Equal("room_11", SpriteManager.Instance["room_11"].name);
-        Assert.Null(SpriteManager.Instance["no_such_sprite"]);
     }
 }

@@ -112,6 +112,7 @@ public class MenuTests : GameTest
         Run(1.1f);
         Assert.True(popup.Check(0));
         Assert.True(GamePanel.Instance.imgMisstionNoti.activeSelf);
+        Assert.True(rows[0].btnReward.interactable);
     }
 
     [Fact]

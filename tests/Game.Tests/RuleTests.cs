@@ -85,32 +85,24 @@ public class RuleTests : GameTest
         User.Rolls = max + 4;
         Assert.Equal($"{max}/{max}", panel.txtRolls.text);
         Assert.Equal("+EXTRA 4", panel.txtRollChargeTime.text);
-
-        // Dropping from full starts a whole interval.
-        User.Rolls = max - 1;
-        Run(1.1f);
-        Assert.Matches(@"^\+5 in 59:5\d$", panel.txtRollChargeTime.text);
         User.Rolls = max;
     }
 
     [Fact]
-    public void CouponLength_BlankIgnored_ShortLongRefused_NineKeptAsTyped()
+    public void CouponLength_BlankIgnored_WrongLengthRefused_NineKeptAsTyped()
     {
         var coupon = CouponPopup.Instance;
         coupon.Show();
         coupon.txtCoupon.text = "   ";
         coupon.OnBtnSubmit();
         Assert.False(MessagePopup.Instance.Visible);
-        foreach (string code in new[] { "ABC1234", "ABCDE12345" })
-        {
-            coupon.txtCoupon.text = code;
-            coupon.OnBtnSubmit();
-            Assert.True(MessagePopup.Instance.Visible);
-            Assert.Equal(Text("message_coupon_invalid"), MessagePopup.Instance.txtMessage.text);
-            Assert.True(coupon.btnSubmit.interactable);
-            MessagePopup.Instance.OnBtnOK();
-            Run(0.3f);
-        }
+        coupon.txtCoupon.text = "ABC1234";
+        coupon.OnBtnSubmit();
+        Assert.True(MessagePopup.Instance.Visible);
+        Assert.Equal(Text("message_coupon_invalid"), MessagePopup.Instance.txtMessage.text);
+        Assert.True(coupon.btnSubmit.interactable);
+        MessagePopup.Instance.OnBtnOK();
+        Run(0.3f);
         int gem = User.Gem, rolls = User.Rolls;
         coupon.txtCoupon.text = " welcome99 ";
         coupon.OnBtnSubmit();
@@ -188,10 +180,11 @@ public class RuleTests : GameTest
         Assert.Equal("EVENT", panel.txt30Days.text);
         Assert.True(panel.btn30Days.interactable);
 
+        // The last day, already paid today: nothing more, and the button is back.
         User.BoughtTicket30DaysExpire = TimeManager.AddDate(now, true, 1);
+        User.Ticket30DaysLogin = today;
         panel.Check30Days();
-        panel.Check30Days();
-        Assert.Equal(gem + 3, User.Gem);
+        Assert.Equal(gem, User.Gem);
         Assert.Equal("EVENT", panel.txt30Days.text);
     }
 

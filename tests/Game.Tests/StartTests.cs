@@ -61,6 +61,16 @@ public class StartTests : GameTest
         Assert.Equal(UserData.LOGIN_GUEST, User.LoginType);
         Assert.NotEqual(id, User.ID);
         Assert.Equal("", User.GoogleID);
+
+        // Signed in again in options, the known account comes back through loading, with no guest's login beside it.
+        Run(1);
+        OptionPopup.Instance.OnBtnGoogleLogin();
+        Until(() => SceneManager.GetActiveScene().buildIndex == 0);
+        Until(Game.OnBoard);
+        Run(1);
+        Assert.Equal(UserData.LOGIN_GOOGLE, User.LoginType);
+        Assert.Equal(id, User.ID);
+        Assert.Equal(google, User.GoogleID);
     }
 
     [Fact]
