@@ -134,12 +134,35 @@ public static class Program
             var values = Arguments(m.GetParameters(), words);
             if (values == null)
                 continue;
+            if (Disabled(self, name))
+            {
+                Console.WriteLine("! " + target + ": its button is disabled");
+                return;
+            }
             object result = m.Invoke(m.IsStatic ? null : self, values);
             if (m.ReturnType != typeof(void))
                 Console.WriteLine("= " + result);
             return;
         }
         throw new ArgumentException("no " + name + " taking " + words.Length + " argument(s) on " + owner);
+    }
+
+    /// <summary>
+    /// True where buttons or toggles are wired to the method and none of them can be pressed: not
+    /// interactable, not active, or under a CanvasGroup that is not interactable.
+    /// </summary>
+    static bool Disabled(object self, string method)
+    {
+        var wired = Engine.Objects().SelectMany(g => g.GetComponents<Selectable>()).Where(s =>
+            (s is Button b ? Engine.Listeners(b.onClick) : s is Toggle t ? Engine.Listeners(t.onValueChanged) : Enumerable.Empty<Delegate>())
+            .Any(d => d.Target == self && d.Method.Name == method)).ToList();
+        return wired.Count > 0 && !wired.Any(s =>
+        {
+            for (var t = s.transform; t != null; t = t.parent)
+                if (t.GetComponent<CanvasGroup>() is CanvasGroup group && !group.interactable)
+                    return false;
+            return s.interactable && s.gameObject.activeInHierarchy;
+        });
     }
 
     static object[] Arguments(ParameterInfo[] ps, string[] words)
@@ -215,6 +238,8 @@ public static class Program
             return visible != null ? (bool)visible.GetValue(b) : b.GetType().Name.EndsWith("Panel");
         }).Select(b => b.GetType().Name);
         Console.WriteLine($"== {SceneManager.GetActiveScene().name} at {Time.time:0.00} s; open: {string.Join(", ", open)}");
+        foreach (string label in Engine.GuiLabels)
+            Console.WriteLine("GUI: " + label);
         foreach (var group in active.Select(g => (g, value: Value(g))).Where(p => p.value != null).GroupBy(p => p.g.transform.parent))
         {
             string parent = group.Key == null ? "" : Path(group.Key.gameObject) + ": ";

@@ -20,7 +20,7 @@ public static class Scenes
         { "GamePanel.imgHand", 4 }, { "GamePanel.texDice", 4 }, { "UIDice.matDice", 4 }, { "UIDice.posPower", 3 },
         { "Player.texPlayer", 6 }, { "PVPPanel.texSafe", 3 }, { "ShopPopup.itemMoney", 4 }, { "UIMissionItem.imgStars", 5 },
         { "UIBuildingItem.imgFloors", 5 }, { "OptionPopup.btnToggles", 3 }, { "RankingPanel.buttons", 3 },
-        { "SpriteManager.ShopRolls", 5 }, { "SpriteManager.ShopGems", 6 }, { "SpriteManager.ShopTop", 5 },
+        { "SpriteManager.ShopRolls", 6 }, { "SpriteManager.ShopGems", 6 }, { "SpriteManager.ShopTop", 5 },
         { "SpriteManager.RankingBar", 3 }, { "BackgroundManager.backgrounds", 3 }, { "UISpriteAnimation.sprites", 4 },
     };
 
@@ -30,6 +30,7 @@ public static class Scenes
         { "GamePanel.btnAuto", "OnBtnAuto" }, { "OptionPopup.btnToggles0", "OnBtnBGM" }, { "OptionPopup.btnToggles1", "OnBtnSound" },
         { "OptionPopup.btnToggles2", "OnBtnNotification" }, { "ChatPanel.inputMessage", "OnChatSubmit" },
         { "ChatPanel.inputNickname", "OnNicknameSubmit" }, { "AdPopup.btnAd", "OnBtnOK" }, { "UIMissionItem.btnReward", "OnBtnClicked" },
+        { "GamePanel.btn30Days", "OnBtnEvent" },
     };
 
     /// <summary>Cell types of the scrollers whose prefab field has the base type.</summary>
@@ -131,6 +132,8 @@ public static class Scenes
         banner.panel = banner.gameObject.AddComponent<Image>();
         Fill(banner);
         Fill(game);
+        // The music's source plays on awake; the options stop it where the music setting is off.
+        game.bgm.Play();
         game.imgMisstionNoti.AddComponent<UITweenScale>().end = Vector3.one * 1.2f;
         game.btnAdBonus.gameObject.AddComponent<UITweenRotate>().end = new Vector3(0, 0, 10);
         game.imgHand[GamePanel.HAND_LEAGUE].AddComponent<UITweenColor>().repeat = UITween.eRepeat.PingPong;
@@ -170,7 +173,8 @@ public static class Scenes
             if (popup is ShopPopup shop)
             {
                 shop.tmItems = Obj("tmItems", box).transform;
-                for (int i = 0; i < 5; i++)
+                // One cell per gem pack.
+                for (int i = 0; i < ShopPopup.ITEMS.Length; i++)
                     Make<UIShopItem>("Item" + i, shop.tmItems);
             }
             Fill(popup);
@@ -193,7 +197,22 @@ public static class Scenes
         var tutorial = Add<TutorialPopup>("TutorialPopup", canvas);
         tutorial.gameObject.AddComponent<Image>();
         Fill(tutorial);
-        Make<RankingPanel>("RankingPanel", canvas).gameObject.SetActive(false);
+        var ranking = Make<RankingPanel>("RankingPanel", canvas);
+        ranking.buttons[RankingPanel.Current].isOn = true;
+        // The tab toggles form a group: the one turned on turns the others off and shows its tab.
+        for (int i = 0; i < ranking.buttons.Length; i++)
+        {
+            int tab = i;
+            ranking.buttons[i].onValueChanged.AddListener(on =>
+            {
+                if (!on)
+                    return;
+                foreach (var other in ranking.buttons)
+                    other.isOn = other == ranking.buttons[tab];
+                ranking.OnBtnTab(tab);
+            });
+        }
+        ranking.gameObject.SetActive(false);
         Make<ChatPanel>("ChatPanel", canvas);
         Make<HUDFPS>("FPS", canvas);
         var viewer = Make<XsollaWebViewer>("XsollaWebViewer", null);

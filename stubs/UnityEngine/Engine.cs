@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// What the engine player does, for the host and the tests: registered scenes built in code, and a
-    /// frame loop of fixed 0.02 s steps (Start, FixedUpdate, physics, Update, coroutines, end of frame, Destroy).
+    /// frame loop of fixed 0.02 s steps (Start, FixedUpdate, physics, Update, coroutines, OnGUI, end of frame, Destroy).
     /// </summary>
     public static class Engine
     {
@@ -101,6 +101,8 @@ namespace UnityEngine
             Resume(1);
             Send("Update");
             Resume(0);
+            GuiLabels.Clear();
+            Send("OnGUI");
             Resume(2);
             keysDown.Clear();
             var list = doomed.ToArray();
@@ -161,6 +163,12 @@ namespace UnityEngine
         }
 
         public static NetworkReachability Reachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+        /// <summary>The GUILayout labels drawn by the last frame's OnGUI pass.</summary>
+        public static readonly List<string> GuiLabels = new List<string>();
+
+        /// <summary>The listeners added to a control's event, for the host to see what a control calls.</summary>
+        public static IEnumerable<Delegate> Listeners(UnityEventBase e) { return e.calls; }
 
         /// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
         public static void PressKey(KeyCode key) { pendingKeys.Add(key); }

@@ -136,6 +136,6 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static void Label(string text) { }
+        public static void Label(string text) { Engine.GuiLabels.Add(text); }
     }
 }

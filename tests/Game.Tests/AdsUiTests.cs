@@ -131,6 +131,8 @@ public class AdsUiTests : GameTest
         Assert.Equal(Text("share"), OptionPopup.Instance.GetComponentsInChildren<LocalizedText>(true).Single().GetComponent<Text>().text);
         NGUIDebug.Log("debug line");
         Assert.Contains(Engine.Objects(), g => g.name == "_NGUI Debug");
+        Run(0.02f);
+        Assert.Contains("debug line", Engine.GuiLabels);
         int mark = game.Mark;
         SoundManager.Instance.Play("voice_dice_{0:00}", 3, 4);
         Assert.Single(game.Logged("Sound: voice_dice_03", mark));

@@ -155,7 +155,7 @@ public class BoardTests : GameTest
         Assert.False(BillingManager.Instance.Purchasing);
 
         AndroidInAppPurchaseManager.AnswerPaid = true;
-        string toast = Toast(() => { panel.OnBtnEvent(); Run(0.2f); });
+        string toast = Toast(() => { panel.btn30Days.onClick.Invoke(); Run(0.2f); });
         int today = TimeManager.GetDate(TimeManager.CurrentTime, true);
         Assert.Equal(today, User.BoughtTicket30Days);
         Assert.Equal(TimeManager.AddDate(TimeManager.CurrentTime, true, 30), User.BoughtTicket30DaysExpire);

@@ -19,6 +19,7 @@ public class MenuTests : GameTest
         Assert.Equal("3", items[0].txtPrice.text);
         shop.OnBtnTab((int)ShopData.eType.Gems);
         Assert.Equal(Text("shop_item_gems_bonus", 55, 50, 5), items[1].txtDesc.text);
+        Assert.Equal(Text("shop_item_gems_bonus", 1499, 1000, 499), items[5].txtDesc.text);
 
         shop.OnBtnTab((int)ShopData.eType.Rolls);
         User.Gem = 20;
@@ -121,6 +122,8 @@ public class MenuTests : GameTest
         var go = Find<RankingPanel>().gameObject;
         go.SetActive(true);
         var panel = RankingPanel.Instance;
+        // Opened, it shows the ranking the login brought.
+        Until(() => UserController.Ranking.Count > 0 && panel.scroller.GetComponentsInChildren<UIRankingItem>().Length == UserController.Ranking.Count);
         User.PVPWin = 3;
         foreach (int tab in new[] { 0, 1, 2 })
         {

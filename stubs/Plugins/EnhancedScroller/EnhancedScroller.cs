@@ -38,7 +38,17 @@ namespace EnhancedUI.EnhancedScroller
             immediate
         }
 
-        public IEnhancedScrollerDelegate Delegate { get; set; }
+        private IEnhancedScrollerDelegate cells;
+        private bool reloadPending;
+
+        /// <summary>
+        /// Setting it marks the list for a reload, which the next Update does.
+        /// </summary>
+        public IEnhancedScrollerDelegate Delegate
+        {
+            get { return cells; }
+            set { cells = value; reloadPending = true; }
+        }
 
         public event ScrollerSnappedDelegate scrollerSnapped;
 
@@ -66,6 +76,7 @@ namespace EnhancedUI.EnhancedScroller
         /// </summary>
         public void ReloadData(bool keepPosition = false, float scrollPositionFactor = 0)
         {
+            reloadPending = false;
             recycled.InsertRange(0, active);
             active.Clear();
             starts.Clear();
@@ -93,6 +104,12 @@ namespace EnhancedUI.EnhancedScroller
             }
 
             ScrollPosition = keepPosition ? position : scrollPositionFactor * MaxPosition;
+        }
+
+        private void Update()
+        {
+            if (reloadPending)
+                ReloadData();
         }
 
         /// <summary>
