@@ -303,7 +303,9 @@ public class AdMob : SSingleton<AdMob>
 		{
 			IsVideoLoading = false;
 			UnityEngine.Debug.Log("Reward Video : OnAdFailedToLoad");
-			// A failed load resolves any waiting caller with false and then retries loading.
+			// A failed load resolves any waiting caller with false, drops its pending show and then
+			// retries loading.
+			showVideo = false;
 			if (onVideoFinished != null)
 			{
 				onVideoFinished(false);
@@ -437,6 +439,7 @@ public class AdMob : SSingleton<AdMob>
 		// Before the first load succeeds the banner is rebuilt instead of shown.
 		if (!bannerInit)
 		{
+			BannerBottom.Destroy();
 			InitBanner();
 		}
 		else

@@ -38,7 +38,7 @@ public class AdPopup : BasePopup<AdPopup>
 
 			case eType.Money:
 				// The money reward is 1% of the current league limit, with a floor of 1000.
-				money = (long)(GamePanel.LEAGUE_LIMIT[UserData.Current.League] * 0.01f); 
+				money = (long)(GamePanel.LEAGUE_LIMIT[UserData.Current.League] * 0.01); 
 				if(money < 1000)
 					money = 1000;
 				txtDesc.text = GoogleDocsLocalization.Instance.Format("popup_ad_message_money", money);

@@ -28,9 +28,9 @@ public abstract class BaseDataContainer<TType, TData> where TType : struct, ICom
 			{
 				dict.Add((TType)values.GetValue(i), new List<TData>());
 			}
-			// The row count comes from column A starting at A1, so it includes the header row and
-			// seq runs from 0 to that count minus 1.
-			string[] array = GoogleDocAPI.GetArray<string>(docName, new GDCellRange("A1", GDRanageDirection.Collumn), 0);
+			// The row count comes from column A starting at A2, below the header row, and seq runs
+			// from 0 to that count minus 1.
+			string[] array = GoogleDocAPI.GetArray<string>(docName, new GDCellRange("A2", GDRanageDirection.Collumn), 0);
 			for (int j = 0; j < array.Length; j++)
 			{
 				TData val = new TData();
@@ -81,7 +81,7 @@ public abstract class BaseDataContainer<TData> where TData : BaseData, new()
 	{
 		if (!IsInitialized)
 		{
-			string[] array = GoogleDocAPI.GetArray<string>(docName, new GDCellRange("A1", GDRanageDirection.Collumn), 0);
+			string[] array = GoogleDocAPI.GetArray<string>(docName, new GDCellRange("A2", GDRanageDirection.Collumn), 0);
 			for (int i = 0; i < array.Length; i++)
 			{
 				TData val = new TData();

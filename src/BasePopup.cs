@@ -139,7 +139,9 @@ public class BasePopup<T> : SSingleton<T> where T : MonoBehaviour
         this.gameObject.SetActive(true);
         box.localScale = Vector3.one;
 
-        list.Add(this);
+        // Listed once however often it is shown, so one Close takes it off.
+        if (!list.Contains(this))
+            list.Add(this);
     }
 
     /// <summary>

@@ -339,8 +339,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
             });
         }
 
-        // Jumps to the cell one past the finished buildings, capped at the building count.
-        scroller.JumpToDataIndex(Mathf.Min(DataManager.Building.GetCount(), UserData.Current.BuildingCount + 1), 0, 0, true, EnhancedScroller.TweenType.immediate, 0, null);
+        // Jumps to the unbuilt building's cell, right after the finished ones, capped at the last
+        // building.
+        scroller.JumpToDataIndex(Mathf.Min(DataManager.Building.GetCount() - 1, UserData.Current.BuildingCount), 0, 0, true, EnhancedScroller.TweenType.immediate, 0, null);
         scroller.Snap();
     }
 
@@ -455,8 +456,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
 
     public void OnBtnRight()
     {
-        // The right button may go up to BuildingCount, the cell for the unbuilt building.
-        if (!isMoving && currentIndex < UserData.Current.BuildingCount) 
+        // The right button may go up to the last cell: the unbuilt building's, or the last
+        // building's once all are built.
+        if (!isMoving && currentIndex < GetNumberOfCells(scroller) - 1)
         {
             isMoving = true;
             scroller.JumpToDataIndex(currentIndex + 1, 0.5f, 0.55f, true, EnhancedScroller.TweenType.immediate, 0, null);

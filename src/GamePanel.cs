@@ -738,7 +738,7 @@ public class GamePanel : BasePanel
 		{
 			// One percent of the current league threshold, but at least 1000. League index 0 gives
 			// 1000, index 3 gives 100,000.
-			long bonusScore = (long)(LEAGUE_LIMIT[UserData.Current.League] * 0.01f);
+			long bonusScore = (long)(LEAGUE_LIMIT[UserData.Current.League] * 0.01);
 			if(bonusScore < 1000)
 				bonusScore = 1000;
 			Instance.Score += bonusScore;
@@ -894,6 +894,8 @@ public class GamePanel : BasePanel
 				else
 					room.Type = room.OrigType;
 			}
+			// Kept in the layout, so a later redraw shows the converted tile.
+			types[room.Index] = room.OrigType;
 
 			room.Turn(true);
 		}

@@ -115,8 +115,9 @@ public class MVBanner : MonoBehaviour {
                     Debug.Log("Native ad DK:" + campaignJsonString);
                     if (nativeAd.nativeAdManager != System.IntPtr.Zero) {
                         Debug.Log("NativeAdDidLoad BEFORE CAMPAGIN");
-                        // coverViewButtonForiOS is made only in DrwaMVButtonJustForiOS, which must
-                        // run first or this line throws.
+                        // The iOS tap button is made on the first load that has a native ad manager.
+                        if (coverViewButtonForiOS == null)
+                            DrwaMVButtonJustForiOS();
                         coverViewButtonForiOS.RegistCampaign(nativeAd.nativeAdManager, campaignJsonString);
                     }
                 }
@@ -151,9 +152,15 @@ public class MVBanner : MonoBehaviour {
             WWW www = new WWW(url);
             yield return www;
             www.LoadImageIntoTexture(texture);
-            if (texture) {
+            // A failed download keeps the icon it had; a new one replaces the old texture and sprite.
+            if (texture && string.IsNullOrEmpty(www.error)) {
+                if (this.IconImage != null) {
+                    Destroy(this.IconImage.texture);
+                    Destroy(this.IconImage);
+                }
                 this.IconImage = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
+            www.Dispose();
         }
     }
 

@@ -146,8 +146,6 @@ public class MVManager : MonoBehaviour {
 
 		MVRewardAdsUnity.RewardWallAdShowSuccess = (unitId) => {
 			Debug.Log("RewardWallAdShowSuccess unitId:" + unitId);
-			if (onVideoFinished_ == null)return;
-			onVideoFinished_(unitId, string.Empty);
 		};
 
 		MVRewardAdsUnity.RewardWallAdShowFailed = (unitId, error) => {
@@ -158,10 +156,12 @@ public class MVManager : MonoBehaviour {
 			Debug.Log("RewardWallAdDidClick,unitId:" + unitId);
 		};
 
-		// The dismiss callback runs whether or not the ad converted, and the reward info is only
-		// logged.
+		// The finish callback runs only for a video watched to the end (converted); the dismiss
+		// callback runs either way, and the reward info is only logged.
 		MVRewardAdsUnity.RewardWallOnVideoAdDismissed = (unitId, converted, rewardInfo) => {
 			Debug.Log("RewardWallOnVideoAdDismissed " + unitId + ":" + converted + "/" + rewardInfo);
+			if (converted && onVideoFinished_ != null)
+				onVideoFinished_(unitId, string.Empty);
 			if (onDissMiised_ == null)return;
 			onDissMiised_();
 

@@ -50,8 +50,7 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 		GamePanel.Instance.imgHand[0].SetActive(false);
 		// The hint hand shows only while the first car is unupgraded, at least 10 gems are held,
 		// and tutorial 2 is unfinished.
-		if (UserData.Current.UpgradeLevel[0] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2])
-			imgHand.SetActive(true);
+		imgHand.SetActive(UserData.Current.UpgradeLevel[0] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2]);
 
 		ReloadCar();
 	}

@@ -58,11 +58,15 @@ public class SharePopup : BasePopup<SharePopup>
 	protected override void Close()
 	{
 		base.Close();
+		Destroy(shot);
 		shot = null;
 	}
 
 	public override void OnBtnOK()
 	{
+		// Nothing is shared until this showing's capture has been written.
+		if (shot == null)
+			return;
 		string destination = Path.Combine(Application.persistentDataPath, "towerkings.png");
 
 		// 分享公用接口

@@ -204,7 +204,7 @@ public class UIDice : MonoBehaviour
         tmDice.localPosition = dicePosition;
         // Power 0 gives (-10, 14, 10) and power 1 gives (-12, 16, 10).
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * barPower.value;
-        bodyDice.angularVelocity = new Vector3(UnityEngine.Random.Range(-180f, -180f), UnityEngine.Random.Range(-180f, -180f), UnityEngine.Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-180f, 180f));
         State = eDiceState.Roll;
 
         SoundManager.Instance.Play("dice_roll_up");
@@ -223,7 +223,7 @@ public class UIDice : MonoBehaviour
     {
         tmDice.localPosition = dicePosition;
         bodyDice.velocity = DiceInitialVelocity + DiceAddVelocity * UnityEngine.Random.value;
-        bodyDice.angularVelocity = new Vector3(UnityEngine.Random.Range(-180f, -180f), UnityEngine.Random.Range(-180f, -180f), UnityEngine.Random.Range(-180f, -180f));
+        bodyDice.angularVelocity = new Vector3(UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-180f, 180f), UnityEngine.Random.Range(-180f, 180f));
 
         State = eDiceState.Roll;
 

@@ -85,6 +85,7 @@ public class UIMissionItem : EnhancedScrollerCellView
         // Tiers remaining: show the current goal and enable the reward once progress reaches it.
         if (level < data.goals.Length)
         {
+            btnReward.gameObject.SetActive(true);
             var tmp = data.goals[level];
             if (data.index == 0)
             {
@@ -130,6 +131,10 @@ public class UIMissionItem : EnhancedScrollerCellView
             {
                 btnReward.interactable = clear;
                 txtReward.text = data.rewards[level].ToString();
+                var offsetMin = txtReward.rectTransform.offsetMin;
+                offsetMin.x = 50;
+                txtReward.rectTransform.offsetMin = offsetMin;
+                imgIcon.gameObject.SetActive(true);
             }
         }
         else
@@ -139,7 +144,7 @@ public class UIMissionItem : EnhancedScrollerCellView
             if (data.index == 0)
             {
                 txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(tmp, false));
-                txtDesc.text = string.Format("{0}{1}", t, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
+                txtDesc.text = string.Format("{0}/{1} {2}", t, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
             }
             else
             {

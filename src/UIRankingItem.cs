@@ -49,7 +49,9 @@ public class UIRankingItem : EnhancedScrollerCellView
 		{
             ranking.LoadProfile((pRanking r) =>
             {
-                imgPhoto.texture = ranking.Photo;
+                // A cell reused for another row since the load began keeps that row's picture.
+                if (r == ranking)
+                    imgPhoto.texture = r.Photo;
             });
 		}
     }

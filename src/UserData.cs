@@ -268,6 +268,8 @@ public class UserController : BaseController
             ranking[0].Clear();
             ranking[1].Clear();
             ranking[2].Clear();
+            ranking[3].Clear();
+            ranking[4].Clear();
         }
 
         onRankingChanged = null;

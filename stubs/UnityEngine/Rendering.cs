@@ -98,9 +98,11 @@ namespace UnityEngine
     {
         internal Rect area;
 
+        public Texture2D texture { get; private set; }
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { area = rect, objName = texture != null ? texture.objName : null };
+            return new Sprite { area = rect, texture = texture, objName = texture != null ? texture.objName : null };
         }
     }
 

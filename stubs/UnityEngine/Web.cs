@@ -72,6 +72,11 @@ namespace UnityEngine
             if (b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G')
                 texture.Resize(b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19], b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23]);
         }
+
+        /// <summary>Nothing native is held.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public sealed class WWWForm { }

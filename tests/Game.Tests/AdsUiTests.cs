@@ -1,5 +1,6 @@
 // Tests of the ad plug-ins' uses and the UI components (jobs 21-22).
 using System.Linq;
+using AssemblyCSharpMVpass;
 using Belbevio;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +27,13 @@ public class AdsUiTests : GameTest
         bool dismissed = false, shown = false;
         mv.ShowRewardAds((p, s) => placement = p, () => dismissed = true);
         Assert.Equal(MVManager.MV_UNIT_ID_REWARD, placement);
+        Assert.True(dismissed);
+        // Closed before its end, the video is dismissed and pays nothing.
+        placement = null;
+        dismissed = false;
+        MVRewardAdsUnity.RewardWallAdShowSuccess(MVManager.MV_UNIT_ID_REWARD);
+        MVRewardAdsUnity.RewardWallOnVideoAdDismissed(MVManager.MV_UNIT_ID_REWARD, false, null);
+        Assert.Null(placement);
         Assert.True(dismissed);
         mv.ShowInterstitial(MVManager.MV_UNIT_ID_FULL_RESUME, () => shown = true);
         Assert.True(shown);

@@ -76,6 +76,20 @@ public class BuildingBattleTests : GameTest
         Assert.Equal("", panel.txtName.text);
         panel.OnBtnLeft();
         Assert.Equal(data.name, panel.txtName.text);
+        panel.Hide();
+
+        // Every building built: the build tiles turn into upgrade tiles and stay so when a league
+        // change redraws the board.
+        User.BuildingCount = DataManager.Building.GetCount();
+        GamePanel.Instance.CheckBuilding();
+        Run(1);
+        GamePanel.Instance.Score = GamePanel.LEAGUE_LIMIT[1];
+        GamePanel.Instance.OnBtnLeague(1);
+        Run(1);
+        Assert.DoesNotContain(rooms, r => r.Type == 61);
+        Assert.Equal(7, rooms.Count(r => r.Type == 62));
+        GamePanel.Instance.OnBtnLeague(0);
+        User.BuildingCount = b + 1;
         GamePanel.Instance.Score = 1000;
     }
 

@@ -104,7 +104,9 @@ public class MenuTests : GameTest
         Assert.Equal("3", explore.txtReward.text);
         Assert.Equal(Text("login"), rows[11].txtReward.text);
 
-        // Daily play: a new date starts from zero; five minutes reach the goal.
+        // Daily play, claimed the day before: a new date starts from zero; five minutes reach the goal.
+        User.MissionComplete[0] = 1;
+        popup.CheckAchievements();
         User.MissionDaily5MinDate = 20000101;
         Run(1.1f);
         Assert.InRange(User.MissionDaily5Min, 1, 2);
@@ -113,7 +115,7 @@ public class MenuTests : GameTest
         Run(1.1f);
         Assert.True(popup.Check(0));
         Assert.True(GamePanel.Instance.imgMisstionNoti.activeSelf);
-        Assert.True(rows[0].btnReward.interactable);
+        Assert.True(rows[0].btnReward.interactable && rows[0].btnReward.gameObject.activeSelf);
     }
 
     [Fact]

@@ -14,7 +14,7 @@ namespace CloudMacaca
     }
 
     /// <summary>
-    /// A run of cells from a start cell in A1 notation ("A1": column A, row 1, the first data row).
+    /// A run of cells from a start cell in A1 notation ("A1": column A, row 1, the header row).
     /// </summary>
     public class GDCellRange
     {
@@ -27,7 +27,7 @@ namespace CloudMacaca
             for (; i < cell.Length && char.IsLetter(cell[i]); i++)
                 column = column * 26 + char.ToUpperInvariant(cell[i]) - 'A' + 1;
             column--;
-            row = int.Parse(cell.Substring(i), CultureInfo.InvariantCulture);
+            row = int.Parse(cell.Substring(i), CultureInfo.InvariantCulture) - 1;
         }
     }
 }

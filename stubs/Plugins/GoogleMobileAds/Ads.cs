@@ -55,6 +55,10 @@ namespace GoogleMobileAds.Api
         public void Hide()
         {
         }
+
+        public void Destroy()
+        {
+        }
     }
 
     /// <summary>
