@@ -339,9 +339,8 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
             });
         }
 
-        // Jumps to the unbuilt building's cell, right after the finished ones, capped at the last
-        // building.
-        scroller.JumpToDataIndex(Mathf.Min(DataManager.Building.GetCount() - 1, UserData.Current.BuildingCount), 0, 0, true, EnhancedScroller.TweenType.immediate, 0, null);
+        // Jumps to the last cell, the unbuilt building's right after the finished ones.
+        scroller.JumpToDataIndex(GetNumberOfCells(scroller) - 1, 0, 0, true, EnhancedScroller.TweenType.immediate, 0, null);
         scroller.Snap();
     }
 
