@@ -11,7 +11,7 @@ public class AdMob : SSingleton<AdMob>
 {
 	public class Interstitial
 	{
-		private InterstitialAd interstital;
+		private InterstitialAd interstitial;
 
 		private bool showOnLoad;
 
@@ -39,19 +39,19 @@ public class AdMob : SSingleton<AdMob>
 		public void Init()
 		{
 			IsOpened = false;
-			interstital = new InterstitialAd(id);
-			interstital.OnAdLoaded += delegate(object sender, EventArgs e)
+			interstitial = new InterstitialAd(id);
+			interstitial.OnAdLoaded += delegate(object sender, EventArgs e)
 			{
 				UnityEngine.Debug.LogFormat("Interstitial [{0}] : OnAdLoaded", id);
 				// A Show call that found no ad sets showOnLoad, so the ad opens as soon as the
 				// pending load finishes.
 				if (showOnLoad)
 				{
-					interstital.Show();
+					interstitial.Show();
 				}
 				isLoading = false;
 			};
-			interstital.OnAdOpening += delegate(object sender, EventArgs e)
+			interstitial.OnAdOpening += delegate(object sender, EventArgs e)
 			{
 				UnityEngine.Debug.LogFormat("Interstitial [{0}] : OnAdOpening", id);
 				// Cleared on opening so a later load does not pop the ad again.
@@ -59,19 +59,19 @@ public class AdMob : SSingleton<AdMob>
 				IsOpened = true;
 				Instance.Sound(false);
 			};
-			interstital.OnAdFailedToLoad += delegate(object sender, AdFailedToLoadEventArgs e)
+			interstitial.OnAdFailedToLoad += delegate(object sender, AdFailedToLoadEventArgs e)
 			{
 				UnityEngine.Debug.LogFormat("Interstitial [{0}] : OnAdFailedToLoad", id);
 				isLoading = false;
 			};
-			interstital.OnAdClosed += delegate(object sender, EventArgs e)
+			interstitial.OnAdClosed += delegate(object sender, EventArgs e)
 			{
 				UnityEngine.Debug.LogFormat("Interstitial [{0}] : OnAdClosed", id);
 				IsOpened = false;
 				Instance.Sound(true);
 				// Reloads at once after closing so the next Show can display without waiting.
 				isLoading = true;
-				interstital.LoadAd(GetAdRequest());
+				interstitial.LoadAd(GetAdRequest());
 				// The callback runs only when the ad closes, and is cleared so it fires at most
 				// once.
 				if (callback != null)
@@ -90,19 +90,19 @@ public class AdMob : SSingleton<AdMob>
 		public bool Show(Action callback)
 		{
 			this.callback = callback;
-			if (interstital.IsLoaded())
+			if (interstitial.IsLoaded())
 			{
-				interstital.Show();
+				interstitial.Show();
 				return true;
 			}
 			showOnLoad = true;
-			interstital.LoadAd(GetAdRequest());
+			interstitial.LoadAd(GetAdRequest());
 			return false;
 		}
 
 		public bool IsLoaded()
 		{
-			return interstital.IsLoaded();
+			return interstitial.IsLoaded();
 		}
 
 		public void Load()
@@ -111,7 +111,7 @@ public class AdMob : SSingleton<AdMob>
 			if (!isLoading)
 			{
 				isLoading = true;
-				interstital.LoadAd(GetAdRequest());
+				interstitial.LoadAd(GetAdRequest());
 			}
 		}
 	}

@@ -111,21 +111,21 @@ public class AdPopup : BasePopup<AdPopup>
 		{
 			case eType.Rolls:
 				// Range with int bounds excludes the upper value, so this grants 1 to 5 rolls.
-				int r = UnityEngine.Random.Range(1, 6);
-				UserData.Current.Rolls += r;
-				UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("get_rolls", r));
-				int cnt = ++UserData.Current.RollAdCount;
+				int rolls = UnityEngine.Random.Range(1, 6);
+				UserData.Current.Rolls += rolls;
+				UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("get_rolls", rolls));
+				int rollAdCount = ++UserData.Current.RollAdCount;
 				// Counts 1 to 4 each get their own first-time event and 5 gets one "5over" event;
 				// counts above 5 send none.
-				if (cnt < 5)
-					IgaworksManager.FirstTimeExperience("AD_video_roll_random_" + cnt, string.Empty);
-				else if (cnt == 5)
+				if (rollAdCount < 5)
+					IgaworksManager.FirstTimeExperience("AD_video_roll_random_" + rollAdCount, string.Empty);
+				else if (rollAdCount == 5)
 					IgaworksManager.FirstTimeExperience("AD_video_roll_random_5over", string.Empty);
-				if (cnt == 1)
+				if (rollAdCount == 1)
 					IgaworksManager.Retention("AD_video_roll_random_1", string.Empty);
-				else if (cnt == 5)
+				else if (rollAdCount == 5)
 					IgaworksManager.Retention("AD_video_roll_random_5", string.Empty);
-				else if (cnt == 10)
+				else if (rollAdCount == 10)
 					IgaworksManager.Retention("AD_video_roll_random_10over", string.Empty);
 				break;
 
@@ -140,16 +140,16 @@ public class AdPopup : BasePopup<AdPopup>
 				Check = true;
 				UserData.Current.Rolls += 5;
 				UIMessage.Instance.Show(GoogleDocsLocalization.Instance.Get("popup_ad_reward"), GoogleDocsLocalization.Instance.Format("get_rolls", 5));
-				int cnt2 = ++UserData.Current.Roll5AdCount;
-				if (cnt2 < 5)
-					IgaworksManager.FirstTimeExperience("AD_video_5rolls_" + cnt2, string.Empty);
-				else if (cnt2 == 5)
+				int roll5AdCount = ++UserData.Current.Roll5AdCount;
+				if (roll5AdCount < 5)
+					IgaworksManager.FirstTimeExperience("AD_video_5rolls_" + roll5AdCount, string.Empty);
+				else if (roll5AdCount == 5)
 					IgaworksManager.FirstTimeExperience("AD_video_5rolls_5over", string.Empty);
-				if (cnt2 == 1)
+				if (roll5AdCount == 1)
 					IgaworksManager.Retention("AD_video_5rolls_1", string.Empty);
-				else if (cnt2 == 5)
+				else if (roll5AdCount == 5)
 					IgaworksManager.Retention("AD_video_5rolls_5", string.Empty);
-				else if (cnt2 == 10)
+				else if (roll5AdCount == 10)
 					IgaworksManager.Retention("AD_video_5rolls_10over", string.Empty);
 				break;
 		}

@@ -110,21 +110,21 @@ public class BasePopup<T> : SSingleton<T> where T : MonoBehaviour
     {
         // Copied before Close, which nulls the event; the handler runs after the popup has left
         // the list.
-        var tempEvnet = OnOK;
+        var okHandler = OnOK;
         Close();
 
-        if (tempEvnet != null)
-			tempEvnet();
+        if (okHandler != null)
+			okHandler();
     }
 
     public void OnBtnCancel()
     {
-        var tempEvnet = OnCancel;
+        var cancelHandler = OnCancel;
         SSingleton<SoundManager>.Instance.Play("button");
         Close();
 
-        if (tempEvnet != null)
-            tempEvnet();
+        if (cancelHandler != null)
+            cancelHandler();
     }
 
     protected virtual void OnBtnClose()

@@ -51,16 +51,16 @@ public class BuildingData : BaseDataContainer<BuildingData.Data>
         {
             base.Init(docName, seq);
 
-            int seq2 = seq + 1;
-            price = GoogleDocAPI.GetValue<double>(docName, seq2, INDEX_BASE_PRICE);
-            income = GoogleDocAPI.GetValue<double>(docName, seq2, INDEX_BASE_INCOME);
-            capacity = GoogleDocAPI.GetValue<double>(docName, seq2, INDEX_BASE_CAPACITY);
-            upgrade = GoogleDocAPI.GetValue<double>(docName, seq2, INDEX_BASE_UPGRADE);
-            icon = GoogleDocAPI.GetValue<string>(docName, seq2, INDEX_ICON);
-			floor = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_FLOOR);
+            int row = seq + 1;
+            price = GoogleDocAPI.GetValue<double>(docName, row, INDEX_BASE_PRICE);
+            income = GoogleDocAPI.GetValue<double>(docName, row, INDEX_BASE_INCOME);
+            capacity = GoogleDocAPI.GetValue<double>(docName, row, INDEX_BASE_CAPACITY);
+            upgrade = GoogleDocAPI.GetValue<double>(docName, row, INDEX_BASE_UPGRADE);
+            icon = GoogleDocAPI.GetValue<string>(docName, row, INDEX_ICON);
+			floor = GoogleDocAPI.GetValue<int>(docName, row, INDEX_FLOOR);
             spriteName = new string[floor];
             for (int i = 0; i < floor; i++)
-                spriteName[i] = GoogleDocAPI.GetValue<string>(docName, seq2, INDEX_SPRITE_START + i);
+                spriteName[i] = GoogleDocAPI.GetValue<string>(docName, row, INDEX_SPRITE_START + i);
 
             name = GoogleDocsLocalization.Instance.Get(string.Format(FORMAT_NAME, this.index));
         }

@@ -47,7 +47,7 @@ public class MVBanner : MonoBehaviour {
     }
 
     //ONLY  USED FOR IOS
-    private void DrwaMVButtonJustForiOS() {
+    private void DrawMVButtonJustForiOS() {
         float x = obj_button_rect_.rect.position.x;
         float  y = obj_button_rect_.rect.position.y;
         float   w = obj_button_rect_.rect.width;
@@ -100,12 +100,12 @@ public class MVBanner : MonoBehaviour {
         if (nativeAd != null) {
             // Handlers are static and reassigned on each load, so only the newest MVBanner
             // receives them.
-            MVNativeAdsUnity.NativeAdDidLoad = (campagins) => {
+            MVNativeAdsUnity.NativeAdDidLoad = (campaigns) => {
                 panel.gameObject.SetActive(true);
                 Debug.Log("NativeAdDidLoad");
                 // Only the first campaign is shown, though up to 10 are asked for.
-                if (campagins.Length > 0) {
-                    var campaign = campagins[0];
+                if (campaigns.Length > 0) {
+                    var campaign = campaigns[0];
                     this.campaignForCurrentAdView = campaign;
                     //load img for icon 
                     this.StartCoroutine(LoadIconImage(campaign.iconUrl));
@@ -117,7 +117,7 @@ public class MVBanner : MonoBehaviour {
                         Debug.Log("NativeAdDidLoad BEFORE CAMPAGIN");
                         // The iOS tap button is made on the first load that has a native ad manager.
                         if (coverViewButtonForiOS == null)
-                            DrwaMVButtonJustForiOS();
+                            DrawMVButtonJustForiOS();
                         coverViewButtonForiOS.RegistCampaign(nativeAd.nativeAdManager, campaignJsonString);
                     }
                 }
@@ -170,11 +170,11 @@ public class MVBanner : MonoBehaviour {
     public void PreloadNativeAds() {
         bool is_auto_cache = false;
         MVAdCategory adCategory = MVAdCategory.MVAD_CATEGORY_GAME;
-        MVTemplate bannarTemplate = new MVTemplate {
+        MVTemplate bannerTemplate = new MVTemplate {
             templateType = MVAdTemplateType.MVAD_TEMPLATE_BIG_IMAGE,
             adsNum = 1
         };
-        MVTemplate[] templates = { bannarTemplate };
+        MVTemplate[] templates = { bannerTemplate };
         MVUnity.PreloadNativeAdsInUnity(unitId, fbPlacementId, is_auto_cache, adCategory, templates);
     }
 }

@@ -66,7 +66,7 @@ public class MVManager : MonoBehaviour {
 	/// first caller's callbacks.
 	/// </summary>
 	private static OnVideoFinished onVideoFinished_;
-	private static OnVideoDissmissed onDissMiised_;
+	private static OnVideoDissmissed onVideoDismissed_;
 
 	public delegate void OnFinishedIntersitialAds();
 	/// <summary>
@@ -142,7 +142,7 @@ public class MVManager : MonoBehaviour {
 		}
 
 		onVideoFinished_ = _on_video_finished;
-		onDissMiised_ = _on_video_dissmissed;
+		onVideoDismissed_ = _on_video_dissmissed;
 
 		MVRewardAdsUnity.RewardWallAdShowSuccess = (unitId) => {
 			Debug.Log("RewardWallAdShowSuccess unitId:" + unitId);
@@ -162,8 +162,8 @@ public class MVManager : MonoBehaviour {
 			Debug.Log("RewardWallOnVideoAdDismissed " + unitId + ":" + converted + "/" + rewardInfo);
 			if (converted && onVideoFinished_ != null)
 				onVideoFinished_(unitId, string.Empty);
-			if (onDissMiised_ == null)return;
-			onDissMiised_();
+			if (onVideoDismissed_ == null)return;
+			onVideoDismissed_();
 
 			if (converted && rewardInfo != null)
 			{

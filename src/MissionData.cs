@@ -25,11 +25,11 @@ public class MissionData : BaseDataContainer<MissionData.Data>
         {
             base.Init(docName, seq);
 
-            int seq2 = seq + 1;
-            string type = GoogleDocAPI.GetValue<string>(docName, seq2, INDEX_TYPE);
+            int row = seq + 1;
+            string type = GoogleDocAPI.GetValue<string>(docName, row, INDEX_TYPE);
             this.type = (eType)Enum.Parse(typeof(eType), type);
 
-            this.level = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_LEVEL);
+            this.level = GoogleDocAPI.GetValue<int>(docName, row, INDEX_LEVEL);
             this.title = GoogleDocsLocalization.Instance.Get(string.Format(FORMAT_TITLE, this.index));
             this.desc = GoogleDocsLocalization.Instance.Get(string.Format(FORMAT_DESC, this.index));
             goals = new int[this.level];
@@ -37,8 +37,8 @@ public class MissionData : BaseDataContainer<MissionData.Data>
 
             for (int i = 0; i < this.level; i++)
             {
-                goals[i] = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_GOAL_START + (i * 2));
-                rewards[i] = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_REWARD_START + (i * 2));
+                goals[i] = GoogleDocAPI.GetValue<int>(docName, row, INDEX_GOAL_START + (i * 2));
+                rewards[i] = GoogleDocAPI.GetValue<int>(docName, row, INDEX_REWARD_START + (i * 2));
             }
         }
     }

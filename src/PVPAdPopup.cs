@@ -14,7 +14,7 @@ public class PVPAdPopup : BasePopup<PVPAdPopup>
 
 	private double money;
 	private float timeClose;
-	private bool is_work_now_ = false;
+	private bool is_ad_playing_ = false;
 
 	protected override void Start()
 	{
@@ -44,7 +44,7 @@ public class PVPAdPopup : BasePopup<PVPAdPopup>
 		base.Update();
 		// While an ad is playing the per-frame readiness check is skipped so it cannot re-enable
 		// the button mid-ad.
-		if (!is_work_now_)
+		if (!is_ad_playing_)
 		{
 			var ready_to_show = OneWayManager.Instance.isReadyToShow();
 			txtNoAds.SetActive(!ready_to_show);
@@ -56,10 +56,10 @@ public class PVPAdPopup : BasePopup<PVPAdPopup>
 	{
 		// Disabled at once so repeated taps cannot start a second ad.
 		btnAd.interactable = false;
-		is_work_now_ = true;
+		is_ad_playing_ = true;
 		OneWayManager.ShowAds(delegate(string _placement, string _state)
 		{
-			is_work_now_ = false;
+			is_ad_playing_ = false;
 			if (_state == "COMPLETED")
 			{
 				Debug.Log("TRACE:HI1");

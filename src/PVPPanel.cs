@@ -44,7 +44,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 	private pRanking[] users = new pRanking[10];
 	private pRanking enemy;
 
-	private double reward;
+	private double bet;
 
 	private int selection;
 	private bool allin;
@@ -100,12 +100,12 @@ public class PVPPanel : SSingleton<PVPPanel>
 
 		// The default stake is 10% of the score, rounded up, so a score of 25 bets 3 and any
 		// positive score bets at least 1.
-		reward = System.Math.Ceiling(GamePanel.Instance.Score / 10);
+		bet = System.Math.Ceiling(GamePanel.Instance.Score / 10);
 
 		safes.interactable = true;
 		btnClose.interactable = true;
 
-		txtBet.text = reward.ToMetricPrefixString(18);
+		txtBet.text = bet.ToMetricPrefixString(18);
 
 		// Clears the all-in flag from the last round so a normal loss does not trigger the loss ad
 		// popup.
@@ -147,7 +147,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 		if (win)
 			AdMob.Instance.ShowInterstitial(3);
 		else
-			SSingleton<PVPAdPopup>.Instance.Show(reward);
+			SSingleton<PVPAdPopup>.Instance.Show(bet);
 	}
 
 	private System.Collections.IEnumerator AnimHide()
@@ -168,7 +168,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 			MessagePopup.eButtonStyle.OKCancel, () =>
 			{
 				btnAllIn.interactable = false;
-				reward = total;
+				bet = total;
 				txtBet.text = SoldeFen.Utils.ToMetricPrefixString(total);
 				allin = true;
 
@@ -197,12 +197,12 @@ public class PVPPanel : SSingleton<PVPPanel>
 		imgResult.sprite = texResult[win ? 0 : 1];
 		imgResult.SetNativeSize();
 		txtResult.text = GoogleDocsLocalization.Instance.Format(win ? "pvp_result_win" : "pvp_result_lose",
-			SoldeFen.Utils.ToMetricPrefixString(reward));
+			SoldeFen.Utils.ToMetricPrefixString(bet));
 
 		if (win)
 		{
 			UserData.Current.PVPWin++;
-			GamePanel.Instance.Score += reward;
+			GamePanel.Instance.Score += bet;
 			imgSafes[index].sprite = texSafe[1];
 			imgSafes[(index + 1) % 2].sprite = texSafe[2];
 			particle.Play();
@@ -225,7 +225,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 		}	
 		else
 		{
-			GamePanel.Instance.Score -= reward;
+			GamePanel.Instance.Score -= bet;
 			
 			SoundManager.Instance.Play("pvp_lose");
 			imgSafes[(index + 1) % 2].sprite = texSafe[1];

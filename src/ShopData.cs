@@ -29,10 +29,10 @@ public class ShopData : BaseDataContainer<ShopData.eType, ShopData.Data>
         {
             base.Init(docName, seq);
 
-            int seq2 = seq + 1;
-            this.count = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_COUNT);
-            this.price = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_PRICE);
-            this.bonus = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_BONUS);
+            int row = seq + 1;
+            this.count = GoogleDocAPI.GetValue<int>(docName, row, INDEX_COUNT);
+            this.price = GoogleDocAPI.GetValue<int>(docName, row, INDEX_PRICE);
+            this.bonus = GoogleDocAPI.GetValue<int>(docName, row, INDEX_BONUS);
 
             switch (this.type)
             {

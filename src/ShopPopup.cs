@@ -99,11 +99,11 @@ public class ShopPopup : BasePopup<ShopPopup>, IEnhancedScrollerDelegate
 		SSingleton<TimeManager>.Instance.AddTimerHandler((time) =>
 		{
 			// 如果沒人正在看廣告，而且廣告沒有載入好，且上一支廣告有播完
-			var mmmm = SSingleton<PVPAdPopup>.Instance.Visible;
-			var adcpa = SSingleton<AdMob>.Instance;
-			var runnn = adcpa.IsVideoLoaded;
-			var dimply = adcpa.IsVideoLoading;
-			if (!mmmm && !runnn && !dimply && adcpa.IsVideoClosed)
+			var pvpAdPopupVisible = SSingleton<PVPAdPopup>.Instance.Visible;
+			var adMob = SSingleton<AdMob>.Instance;
+			var videoLoaded = adMob.IsVideoLoaded;
+			var videoLoading = adMob.IsVideoLoading;
+			if (!pvpAdPopupVisible && !videoLoaded && !videoLoading && adMob.IsVideoClosed)
 			{
 				SSingleton<AdMob>.Instance.LoadVideo();
 			}

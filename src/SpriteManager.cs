@@ -49,12 +49,12 @@ public class SpriteManager : SSingleton<SpriteManager>, ISerializationCallbackRe
         for (int i = 0, max = Atlas.Length;  i < max; i++)
         {
             Sprite[] sprites = Resources.LoadAll<Sprite>(Atlas[i]);
-            Dictionary<string, Sprite> binder = new Dictionary<string, Sprite>();
+            Dictionary<string, Sprite> spritesByName = new Dictionary<string, Sprite>();
             for (int j = 0, jmax = sprites.Length; j < jmax; j++)
             {
-                binder.Add(sprites[j].name, sprites[j]);
+                spritesByName.Add(sprites[j].name, sprites[j]);
             }
-            atlas.Add(Atlas[i], binder);
+            atlas.Add(Atlas[i], spritesByName);
         }
     }
 

@@ -34,16 +34,16 @@ public class TutorialData : BaseDataContainer<TutorialData.Data>
             base.Init(docName, seq);
 
             // 데이터 로드
-            int seq2 = seq + 1;
+            int row = seq + 1;
             this.text = GoogleDocsLocalization.Instance.Get(string.Format(FORMAT_TUTORIAL, this.index));
             this.waitText = GoogleDocsLocalization.Instance.Get(string.Format(FORMAT_TUTORIAL_WAIT, this.index));
-            this.textPos = new Vector2(GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_TEXT_POS), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_TEXT_POS + 1));
-            this.handPos = new Vector2(GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HAND_POS), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HAND_POS + 1));
-            this.handAngle = new Vector3(GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HAND_ANGLE), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HAND_ANGLE + 1), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HAND_ANGLE + 2));
-            this.holePos = new Vector2(GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HOLE_POS), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HOLE_POS + 1));
-            this.holeSize = new Vector2(GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HOLE_SIZE), GoogleDocAPI.GetValue<float>(docName, seq2, INDEX_HOLE_SIZE + 1));
-            this.wait = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_WAIT) == 1;
-            this.noCover = GoogleDocAPI.GetValue<int>(docName, seq2, INDEX_NO_COVER) == 1;
+            this.textPos = new Vector2(GoogleDocAPI.GetValue<float>(docName, row, INDEX_TEXT_POS), GoogleDocAPI.GetValue<float>(docName, row, INDEX_TEXT_POS + 1));
+            this.handPos = new Vector2(GoogleDocAPI.GetValue<float>(docName, row, INDEX_HAND_POS), GoogleDocAPI.GetValue<float>(docName, row, INDEX_HAND_POS + 1));
+            this.handAngle = new Vector3(GoogleDocAPI.GetValue<float>(docName, row, INDEX_HAND_ANGLE), GoogleDocAPI.GetValue<float>(docName, row, INDEX_HAND_ANGLE + 1), GoogleDocAPI.GetValue<float>(docName, row, INDEX_HAND_ANGLE + 2));
+            this.holePos = new Vector2(GoogleDocAPI.GetValue<float>(docName, row, INDEX_HOLE_POS), GoogleDocAPI.GetValue<float>(docName, row, INDEX_HOLE_POS + 1));
+            this.holeSize = new Vector2(GoogleDocAPI.GetValue<float>(docName, row, INDEX_HOLE_SIZE), GoogleDocAPI.GetValue<float>(docName, row, INDEX_HOLE_SIZE + 1));
+            this.wait = GoogleDocAPI.GetValue<int>(docName, row, INDEX_WAIT) == 1;
+            this.noCover = GoogleDocAPI.GetValue<int>(docName, row, INDEX_NO_COVER) == 1;
         }
     }
 }

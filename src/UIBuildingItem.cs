@@ -121,7 +121,7 @@ public class UIBuildingItem : EnhancedScrollerCellView
         UserData.Current.BuildingFloor[data.index]++;
         UserData.Current.BuildingIncome[data.index] = TimeManager.CurrentTime;
         SoundManager.Instance.Play("construct");
-        StartCoroutine(AnimContruct());
+        StartCoroutine(AnimConstruct());
         
         // Money is deducted after the floor count is saved and the animation has started.
         GamePanel.Instance.Score -= price;
@@ -152,7 +152,7 @@ public class UIBuildingItem : EnhancedScrollerCellView
     /// Fills the new floor bottom-up over 0.7 s while the particle rises with the fill;
     /// IsConstructing covers the whole span.
     /// </summary>
-    private IEnumerator AnimContruct()
+    private IEnumerator AnimConstruct()
     {
         IsConstructing = true;
         var time = 0.0f;

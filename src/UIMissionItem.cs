@@ -45,8 +45,8 @@ public class UIMissionItem : EnhancedScrollerCellView
     {
         if (dataIndex == 0)
         {
-            var u = UserData.Current.MissionDaily5Min;
-            txtDesc.text = string.Format("{0}/{1} {2}", u > 300 ? 300 : u, data.goals[0], GoogleDocsLocalization.Instance.Get("second"));
+            var seconds = UserData.Current.MissionDaily5Min;
+            txtDesc.text = string.Format("{0}/{1} {2}", seconds > 300 ? 300 : seconds, data.goals[0], GoogleDocsLocalization.Instance.Get("second"));
         }
     }
     /// <summary>
@@ -73,31 +73,31 @@ public class UIMissionItem : EnhancedScrollerCellView
     public void Check()
     {
         var level = UserData.Current.MissionComplete[data.index];
-        var t = Progress(data.index);
+        var progress = Progress(data.index);
 
-        var i2 = 0;
-        for (; i2 < level; i2++)
-            imgStars[i2].color = Color.white;
+        var star = 0;
+        for (; star < level; star++)
+            imgStars[star].color = Color.white;
 
-        for (; i2 < 5; i2++)
-            imgStars[i2].color = Color.black;
+        for (; star < 5; star++)
+            imgStars[star].color = Color.black;
 
         // Tiers remaining: show the current goal and enable the reward once progress reaches it.
         if (level < data.goals.Length)
         {
             btnReward.gameObject.SetActive(true);
-            var tmp = data.goals[level];
+            var goal = data.goals[level];
             if (data.index == 0)
             {
-                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(tmp, false));
-                txtDesc.text = string.Format("{0}/{1} {2}", t, data.goals[level], GoogleDocsLocalization.Instance.Get("second"));
+                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(goal, false));
+                txtDesc.text = string.Format("{0}/{1} {2}", progress, data.goals[level], GoogleDocsLocalization.Instance.Get("second"));
             }
             else
             {
-                txtTitle.text = string.Format(data.desc, tmp);
-                txtDesc.text = string.Format("{0}/{1}", t, data.goals[level]);
+                txtTitle.text = string.Format(data.desc, goal);
+                txtDesc.text = string.Format("{0}/{1}", progress, data.goals[level]);
             }
-            clear = t >= data.goals[level];
+            clear = progress >= data.goals[level];
 
             // Missions 9, 10 and 11 turn into an action button (share, go, login) until their goal
             // is met; text is shifted left while the icon is hidden.
@@ -140,16 +140,16 @@ public class UIMissionItem : EnhancedScrollerCellView
         else
         {
             // All tiers done: show the last goal and hide the button.
-            var tmp = data.goals[level - 1];
+            var goal = data.goals[level - 1];
             if (data.index == 0)
             {
-                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(tmp, false));
-                txtDesc.text = string.Format("{0}/{1} {2}", t, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
+                txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(goal, false));
+                txtDesc.text = string.Format("{0}/{1} {2}", progress, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
             }
             else
             {
-                txtTitle.text = string.Format(data.desc, tmp);
-                txtDesc.text = t.ToString();
+                txtTitle.text = string.Format(data.desc, goal);
+                txtDesc.text = progress.ToString();
             }
 
             btnReward.gameObject.SetActive(false);

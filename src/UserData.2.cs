@@ -1227,8 +1227,8 @@ public class UserData
 
 			// Login type is set and the server check runs only once the small photo arrives, not
 			// on the connection result itself.
-			SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.SmallPhotoLoaded += delegate(Texture2D obj) {
-				GamePanel.Instance.imgProfile.texture = Image = obj;
+			SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.SmallPhotoLoaded += delegate(Texture2D photo) {
+				GamePanel.Instance.imgProfile.texture = Image = photo;
 				LoginType = LOGIN_GOOGLE;
 				CheckExist(LOGIN_GOOGLE, SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId);
 			};

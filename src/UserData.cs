@@ -197,13 +197,13 @@ public class UserController : BaseController
         });
     }
 
-    static void SortRanking(int index, List<pRanking> list)
+    static void SortRanking(int rankingType, List<pRanking> list)
     {
-        List<pRanking> result = ranking[index];
+        List<pRanking> result = ranking[rankingType];
 
         if (list != null && list.Count > 0)
         {
-            result = ranking[index] = list;
+            result = ranking[rankingType] = list;
         }
 
         bool existed = false;
@@ -211,14 +211,14 @@ public class UserController : BaseController
         {
             if (result[i].UserID.CompareTo(UserData.Current.ID) == 0)
             {
-                if (index != 3)
+                if (rankingType != 3)
                     result[i].Money = UserData.Current.Money;
                 existed = true;
                 break;
             }
         }
 
-        if (index == 4 && existed == false)
+        if (rankingType == 4 && existed == false)
         {
             pRanking rank = new pRanking();
             rank.PictureURL = UserData.Current.PictureURL;

@@ -14,9 +14,9 @@ GetAllRenderers (  );
 SetRenderingLayerProperties (  );
 }
 private void SetRenderingLayerProperties () {
-foreach (Renderer i in _allRenderers) {
-i.sortingLayerName=sortingLayer;
-i.sortingOrder=sortingOrder;
+foreach (Renderer rend in _allRenderers) {
+rend.sortingLayerName=sortingLayer;
+rend.sortingOrder=sortingOrder;
 }
 }
 private void GetAllRenderers () {

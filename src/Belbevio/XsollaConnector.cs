@@ -193,16 +193,16 @@ namespace Belbevio
 		//통합코인 패키지를 구매합니다.
 		public void OpenPaymentVirtualCurrencyPackage(string _sku)
 		{
-			XsolloaVirtualCurrencyPackage _pack_age;
-			vc_packages_.TryGetValue(_sku, out _pack_age);
+			XsolloaVirtualCurrencyPackage _package;
+			vc_packages_.TryGetValue(_sku, out _package);
 
-			if (_pack_age == null)
+			if (_package == null)
 			{
 				return;
 			}
 			//구매팩토리 
 			XC_JsonGenerator _buy_data = GenerateBasicJson ();
-			_buy_data.vc_.quantity = _pack_age.amount_;
+			_buy_data.vc_.quantity = _package.amount_;
 
 			//엑세스토큰 불러옴 
 			StartCoroutine(
