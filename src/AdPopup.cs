@@ -94,7 +94,7 @@ public class AdPopup : BasePopup<AdPopup>
 		}
 		else
 		{
-			AdMob.Instance.ShowInterstitial(2, () =>
+			AdMob.Instance.ShowInterstitial(AdMob.VIDEO, () =>
 				{
 					OnFinishedInterstitialAds();
 				});

@@ -17,7 +17,7 @@ public class BaseData
 	public virtual void Init(string docName, int seq)
 	{
 		this.seq = seq;
-		index = GoogleDocAPI.GetValue<int>(docName, this.seq + 1, 1, 0);
+		index = GoogleDocAPI.GetValue<int>(docName, this.seq + 1, INDEX_INDEX, 0);
 	}
 }
 public class BaseData<TType>
@@ -39,8 +39,8 @@ public class BaseData<TType>
 	public virtual void Init(string docName, int seq)
 	{
 		this.seq = seq;
-		string value = GoogleDocAPI.GetValue<string>(docName, this.seq + 1, 1, 0);
+		string value = GoogleDocAPI.GetValue<string>(docName, this.seq + 1, INDEX_TYPE, 0);
 		type = (TType)Enum.Parse(typeof(TType), value);
-		index = GoogleDocAPI.GetValue<int>(docName, this.seq + 1, 2, 0);
+		index = GoogleDocAPI.GetValue<int>(docName, this.seq + 1, INDEX_INDEX, 0);
 	}
 }

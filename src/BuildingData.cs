@@ -37,7 +37,7 @@ public class BuildingData : BaseDataContainer<BuildingData.Data>
             get 
             {
                 if (_level == -1)
-                    _level = Mathf.Clamp(UserData.Current.BuildingLevel[this.seq], 0, 99);
+                    _level = Mathf.Clamp(UserData.Current.BuildingLevel[this.seq], 0, BuildingPanel.MAX_LEVEL);
 
                 return _level; 
             }

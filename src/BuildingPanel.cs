@@ -288,7 +288,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         {
             // While tutorial step 8 isn't done, one hand points at the next button and the other
             // points at the building when it is already on screen.
-            if (!UserData.Current.Tutorials[8])
+            if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
             {
                 imgHand[0].SetActive(nextIndex != currentIndex);
                 imgHand[1].SetActive(nextIndex == currentIndex);
@@ -307,7 +307,7 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         btnNext.interactable = false;
         particleNext.SetActive(false);
 
-        if (!UserData.Current.Tutorials[8])
+        if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
         {
             imgHand[0].SetActive(false);
             imgHand[1].SetActive(false);
@@ -434,9 +434,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
         UserData.Current.BuildingIncome[current.index] = TimeManager.CurrentTime;
         destIncome = 0;
 
-        if (!UserData.Current.Tutorials[8])
+        if (!UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME])
         {
-            UserData.Current.Tutorials[8] = true;
+            UserData.Current.Tutorials[UserData.TUTORIAL_BUILDING_INCOME] = true;
             imgHand[0].SetActive(false);
             imgHand[1].SetActive(false);
         }

@@ -23,7 +23,7 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 		data.level = UserData.Current.BuildingLevel[data.index];
 		
 		// 99 is the top level; a building at 99 cannot be upgraded, so the popup does not open.
-		if(data.level >= 99)
+		if(data.level >= BuildingPanel.MAX_LEVEL)
 		{
 			UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("max_level"));
 			return;
@@ -55,7 +55,7 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 
 	public void OnBtnUpgrade()
 	{
-		if(data.level >= 99)
+		if(data.level >= BuildingPanel.MAX_LEVEL)
 			return;
 
 		if(UserData.Current.Money < price)
@@ -79,7 +79,7 @@ public class BuildingUpgradePopup : BasePopup<BuildingUpgradePopup>
 			
 			SoundManager.Instance.Play("construct");
 
-			if(data.level >= 99)
+			if(data.level >= BuildingPanel.MAX_LEVEL)
 			{
 				UIMessage.Instance.Show(string.Empty, GoogleDocsLocalization.Instance.Get("max_level"));
 				OnBtnCancel();

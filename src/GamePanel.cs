@@ -105,7 +105,7 @@ public class GamePanel : BasePanel
 			// no check past the last league.
 			if (UserData.Current.League < LEAGUE_LIMIT.Length - 1
 				&& value >= LEAGUE_LIMIT[UserData.Current.League + 1])
-				imgHand[3].SetActive(true);
+				imgHand[HAND_LEAGUE].SetActive(true);
 		}
 	}
 
@@ -128,7 +128,7 @@ public class GamePanel : BasePanel
 
 		int subindex = 0;
 		bool lastBuilding = (UserData.Current.BuildingCount == DataManager.Building.GetCount());
-		bool lastUpgrade = (UserData.Current.BuildingLevel[UserData.Current.BuildingCount - 1] == 99);
+		bool lastUpgrade = (UserData.Current.BuildingLevel[UserData.Current.BuildingCount - 1] == BuildingPanel.MAX_LEVEL);
 		// All built and last maxed: build/upgrade tiles become LAST_TYPES. All built but not
 		// maxed: build tiles (61) become upgrade tiles (62). Otherwise TYPES is used as is.
 		for (int i = 0; i < ROOMS; i++)
@@ -179,16 +179,16 @@ public class GamePanel : BasePanel
 			// Each hint hand shows at most once, guarded by its tutorial flag. The capacity hint
 			// takes priority over the dice hint.
 			if(UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0
-				&& value >= 10 && !UserData.Current.Tutorials[3])
+				&& value >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE])
 			{
-				UserData.Current.Tutorials[3] = true;
-				imgHand[0].SetActive(true);
+				UserData.Current.Tutorials[UserData.TUTORIAL_CAR_PROFILE] = true;
+				imgHand[HAND_0].SetActive(true);
 			}
 			else if(UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE] == 0
-			        && value >= 10 && !UserData.Current.Tutorials[6])
+			        && value >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_DICE_BUTTON])
 			{
-				UserData.Current.Tutorials[6] = true;
-				imgHand[1].SetActive(true);
+				UserData.Current.Tutorials[UserData.TUTORIAL_DICE_BUTTON] = true;
+				imgHand[HAND_1].SetActive(true);
 			}
 
 			UserController.UpdateScore(new pBase(), _ => {});
@@ -848,7 +848,7 @@ public class GamePanel : BasePanel
 	private IEnumerator AnimCheckBuilding()
 	{
 		bool lastBuilding = (UserData.Current.BuildingCount == DataManager.Building.GetCount());
-		bool lastUpgrade = (UserData.Current.BuildingLevel[UserData.Current.BuildingCount - 1] == 99);
+		bool lastUpgrade = (UserData.Current.BuildingLevel[UserData.Current.BuildingCount - 1] == BuildingPanel.MAX_LEVEL);
 		List<UIRoom> listRooms = new List<UIRoom>();
 		for(int i = 0; i < ROOMS; i++)
 		{

@@ -163,14 +163,14 @@ public class LoadingPanel : MonoBehaviour
     private void OnFBInit()
     {
         Debug.Log("DK: FN OnFBInit LT: " + UserData.Current.LoginType + " / " + IsLogout);
-        // Type values match the switch in Login: 1 is name or guest, 3 is Google.
-        if (UserData.Current.LoginType == 1)
+        // Type values match the switch in Login.
+        if (UserData.Current.LoginType == UserData.LOGIN_GUEST)
         {
-            loginType = 1;
+            loginType = UserData.LOGIN_GUEST;
             UserData.Image = null;
             Login();
         }
-        else if (UserData.Current.LoginType == 3 || UserData.LastLogin == 3)
+        else if (UserData.Current.LoginType == UserData.LOGIN_GOOGLE || UserData.LastLogin == UserData.LOGIN_GOOGLE)
         {
             // An existing connection is reused, so its cached player is read without connecting
             // again.
@@ -178,7 +178,7 @@ public class LoadingPanel : MonoBehaviour
             {
                 UserData.Current.GoogleID = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId;
                 UserData.Current.Name = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.name;
-                loginType = 3;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             }
             else
@@ -236,15 +236,15 @@ public class LoadingPanel : MonoBehaviour
                 UserData.Current.LoginType = loginType;
                 switch (loginType)
                 {
-                    case 1: // Name
+                    case UserData.LOGIN_GUEST:
                         break;
 
-                    case 2: // Facebook
+                    case UserData.LOGIN_FACEBOOK:
                         UserData.Current.GoogleID = string.Empty;
                         UserData.Current.PictureURL = string.Format("http://graph.facebook.com/{0}/picture?type=square", UserData.Current.FacebookID);
                         break;
 
-                    case 3: // Google
+                    case UserData.LOGIN_GOOGLE:
                         UserData.Current.FacebookID = string.Empty;
                         UserData.Current.PictureURL = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.iconImageUrl;
                         break;
@@ -282,7 +282,7 @@ public class LoadingPanel : MonoBehaviour
                 {
                     UserData.Current.GoogleID = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.playerId;
                     UserData.Current.Name = SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.name;
-                    loginType = 3;
+                    loginType = UserData.LOGIN_GOOGLE;
                     Login();
                 }
                 else
@@ -297,7 +297,7 @@ public class LoadingPanel : MonoBehaviour
 
             case 2:     // Guest
                 UserData.Current.Name = UserDataManager.GetCountryCode() + UserDataManager.GetUniqueCode();
-                loginType = 1;
+                loginType = UserData.LOGIN_GUEST;
                 UserData.Image = null;
                 Login();
                 break;
@@ -321,7 +321,7 @@ public class LoadingPanel : MonoBehaviour
             SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.player.SmallPhotoLoaded += (Texture2D obj) =>
             {
                 UserData.Image = obj;
-                loginType = 3;
+                loginType = UserData.LOGIN_GOOGLE;
                 Login();
             };
         }

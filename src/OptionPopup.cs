@@ -25,24 +25,24 @@ public class OptionPopup : BasePopup<OptionPopup>
 
 	public override void Show()
 	{
-		// Login types 2 and 3 hide every login button and show just one of the two logout buttons;
-		// 0 and 1 show the login buttons except the second.
+		// Facebook and Google logins hide every login button and show just one of the two logout buttons;
+		// none and guest show the login buttons except the second.
 		switch (UserData.Current.LoginType)
 		{
-		case 2:
+		case UserData.LOGIN_FACEBOOK:
 			for (int i = 0; i < btnLogin.Length; i++)
 				btnLogin[i].SetActive(false);
 			btnLogout[0].SetActive(false);
 			btnLogout[1].SetActive(true);
 			break;
-		case 3:
+		case UserData.LOGIN_GOOGLE:
 			for (int i = 0; i < btnLogin.Length; i++)
 				btnLogin[i].SetActive(false);
 			btnLogout[0].SetActive(true);
 			btnLogout[1].SetActive(false);
 			break;
-		case 0:
-		case 1:
+		case UserData.LOGIN_NONE:
+		case UserData.LOGIN_GUEST:
 			// This loop indexes btnLogout with the login index, so btnLogout must have at least as
 			// many entries as btnLogin.
 			for (int i = 0; i < btnLogin.Length; i++)

@@ -145,7 +145,7 @@ public class PVPPanel : SSingleton<PVPPanel>
 		yield return new WaitForSeconds(2f);
 
 		if (win)
-			AdMob.Instance.ShowInterstitial(3);
+			AdMob.Instance.ShowInterstitial(AdMob.BATTLE);
 		else
 			SSingleton<PVPAdPopup>.Instance.Show(bet);
 	}

@@ -142,7 +142,7 @@ public class Player : MonoBehaviour
     {
         // Token sprite follows upgrade level 0; texPlayer must have an entry for every reachable
         // level.
-        imgPlayer.sprite = texPlayer[UserData.Current.UpgradeLevel[0]];
+        imgPlayer.sprite = texPlayer[UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER]];
     }
 	#endregion
 

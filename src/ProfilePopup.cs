@@ -47,17 +47,17 @@ public class ProfilePopup : BasePopup<ProfilePopup>
 
 		txtBuilding.text = count.ToString();
 		
-		GamePanel.Instance.imgHand[0].SetActive(false);
+		GamePanel.Instance.imgHand[GamePanel.HAND_0].SetActive(false);
 		// The hint hand shows only while the first car is unupgraded, at least 10 gems are held,
-		// and tutorial 2 is unfinished.
-		imgHand.SetActive(UserData.Current.UpgradeLevel[0] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[2]);
+		// and the car button tutorial is unfinished.
+		imgHand.SetActive(UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER] == 0 && UserData.Current.Gem >= 10 && !UserData.Current.Tutorials[UserData.TUTORIAL_CAR_BUTTON]);
 
 		ReloadCar();
 	}
 
 	public void ReloadCar()
 	{
-		int index = UserData.Current.UpgradeLevel[0];
+		int index = UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER];
 		txtCarName[0].text = GoogleDocsLocalization.Instance.Get(string.Format("car_{0:00}", index));
 		imgCar[0].sprite = Player.Instance.texPlayer[index];
 		// The description value is half the level; level 3 shows 1.5.

@@ -31,8 +31,8 @@ public class SampleData : BaseDataContainer<SampleData.eType, SampleData.Data>
 		{
 			base.Init(docName, seq);
 			int row = seq + 1;
-			count = GoogleDocAPI.GetValue<int>(docName, row, 3, 0);
-			price = GoogleDocAPI.GetValue<int>(docName, row, 4, 0);
+			count = GoogleDocAPI.GetValue<int>(docName, row, INDEX_COUNT, 0);
+			price = GoogleDocAPI.GetValue<int>(docName, row, INDEX_PRICE, 0);
 			switch (type)
 			{
 			case eType.Type1:

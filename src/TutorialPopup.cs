@@ -108,7 +108,7 @@ public class TutorialPopup : MonoBehaviour
 			UIDice.Instance.Roll();
 			// Step 4 grants 10000 score along with the roll.
 			GamePanel.Instance.Score += 10000;
-			GamePanel.Instance.imgHand[2].SetActive(true);
+			GamePanel.Instance.imgHand[GamePanel.HAND_2].SetActive(true);
 			break;
 		default:
 			break;

@@ -86,7 +86,7 @@ public class UIBuildingItem : EnhancedScrollerCellView
         {
             txtName.text = data.name;
             // Levels from 99 up show as max level 100, with nothing left to upgrade.
-            if (data.level >= 99)
+            if (data.level >= BuildingPanel.MAX_LEVEL)
             {
                 txtLevel.text = string.Format("MAX Lv {0}", 100);
                 txtUpgrade.text = "$0";

@@ -273,7 +273,7 @@ public class UIDice : MonoBehaviour
 
     public void ChangeDice()
     {        
-        // UpgradeLevel[1] must be a valid index into matDice.
-        renderer.material = matDice[UserData.Current.UpgradeLevel[1]];       
+        // UpgradeLevel[UPGRADE_DICE] must be a valid index into matDice.
+        renderer.material = matDice[UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE]];       
     }
 }

@@ -43,7 +43,7 @@ public class UIMissionItem : EnhancedScrollerCellView
     /// </summary>
     private void FixedUpdate()
     {
-        if (dataIndex == 0)
+        if (dataIndex == (int)eMission.Daily)
         {
             var seconds = UserData.Current.MissionDaily5Min;
             txtDesc.text = string.Format("{0}/{1} {2}", seconds > 300 ? 300 : seconds, data.goals[0], GoogleDocsLocalization.Instance.Get("second"));
@@ -58,14 +58,14 @@ public class UIMissionItem : EnhancedScrollerCellView
         // dedicated stats instead.
         switch (index)
         {
-            case 0: return UserData.Current.MissionDaily5Min;
-            case 5: return UserData.Current.PVPWin;
-            case 6: return UserData.Current.BuildingCount;
-            case 7: return UserData.Current.UpgradeLevel[1];
-            case 8: return UserData.Current.UpgradeLevel[0];
-            case 9: return UserData.Current.Share;
-            case 10: return UserData.Current.Mission[11];
-            case 11: return UserData.Current.LoginType == 2 ? 1 : 0;
+            case (int)eMission.Daily: return UserData.Current.MissionDaily5Min;
+            case (int)eMission.PVP: return UserData.Current.PVPWin;
+            case (int)eMission.Building: return UserData.Current.BuildingCount;
+            case (int)eMission.UpgradeDice: return UserData.Current.UpgradeLevel[UserData.UPGRADE_DICE];
+            case (int)eMission.Capacity: return UserData.Current.UpgradeLevel[UserData.UPGRADE_PLAYER];
+            case (int)eMission.Share: return UserData.Current.Share;
+            case (int)eMission.GoogleStore: return UserData.Current.Mission[(int)eQuest.DOGGYPOP];
+            case (int)eMission.Login: return UserData.Current.LoginType == UserData.LOGIN_FACEBOOK ? 1 : 0;
             default: return UserData.Current.Mission[index - 1];
         }
     }
@@ -87,7 +87,7 @@ public class UIMissionItem : EnhancedScrollerCellView
         {
             btnReward.gameObject.SetActive(true);
             var goal = data.goals[level];
-            if (data.index == 0)
+            if (data.index == (int)eMission.Daily)
             {
                 txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(goal, false));
                 txtDesc.text = string.Format("{0}/{1} {2}", progress, data.goals[level], GoogleDocsLocalization.Instance.Get("second"));
@@ -101,16 +101,16 @@ public class UIMissionItem : EnhancedScrollerCellView
 
             // Missions 9, 10 and 11 turn into an action button (share, go, login) until their goal
             // is met; text is shifted left while the icon is hidden.
-            if (data.index == 9 || data.index == 10 || data.index == 11)
+            if (data.index == (int)eMission.Share || data.index == (int)eMission.GoogleStore || data.index == (int)eMission.Login)
             {
                 if(!clear)
                 {
                     btnReward.interactable = true;
                     switch (data.index)
                     {
-                        case 9: txtReward.text = GoogleDocsLocalization.Instance.Get("share"); break;
-                        case 10: txtReward.text = GoogleDocsLocalization.Instance.Get("go"); break;
-                        case 11: txtReward.text = GoogleDocsLocalization.Instance.Get("login"); break;
+                        case (int)eMission.Share: txtReward.text = GoogleDocsLocalization.Instance.Get("share"); break;
+                        case (int)eMission.GoogleStore: txtReward.text = GoogleDocsLocalization.Instance.Get("go"); break;
+                        case (int)eMission.Login: txtReward.text = GoogleDocsLocalization.Instance.Get("login"); break;
                     }
                     var offsetMin = txtReward.rectTransform.offsetMin;
                     offsetMin.x = 10;
@@ -141,7 +141,7 @@ public class UIMissionItem : EnhancedScrollerCellView
         {
             // All tiers done: show the last goal and hide the button.
             var goal = data.goals[level - 1];
-            if (data.index == 0)
+            if (data.index == (int)eMission.Daily)
             {
                 txtTitle.text = string.Format(data.desc, TimeManager.GetMinute(goal, false));
                 txtDesc.text = string.Format("{0}/{1} {2}", progress, data.goals[level - 1], GoogleDocsLocalization.Instance.Get("second"));
@@ -161,15 +161,15 @@ public class UIMissionItem : EnhancedScrollerCellView
     {
         SoundManager.Instance.Play("button");
         // An action-mission click runs the action and re-checks; it pays nothing itself.
-        if (data.index == 9 || data.index == 10 || data.index == 11)
+        if (data.index == (int)eMission.Share || data.index == (int)eMission.GoogleStore || data.index == (int)eMission.Login)
         {
             if (!clear)
             {
                 switch (data.index)
                 {
-                    case 9: OptionPopup.Instance.OnBtnShare(); break;
-                    case 10: GamePanel.Instance.OnBtnPromotion(); break;
-                    case 11: OptionPopup.Instance.OnBtnFacebookLogin(); break;
+                    case (int)eMission.Share: OptionPopup.Instance.OnBtnShare(); break;
+                    case (int)eMission.GoogleStore: GamePanel.Instance.OnBtnPromotion(); break;
+                    case (int)eMission.Login: OptionPopup.Instance.OnBtnFacebookLogin(); break;
                 }
                 Check();
                 return;

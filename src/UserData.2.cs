@@ -52,8 +52,8 @@ public class UserData
 		keys.Add(KEY_PVP_ALLIN_TIME);
 		keys.Add(KEY_LEAGUE);
 
-		// Two upgrade slots, matching UPGRADE_PLAYER and UPGRADE_DICE (UPGRADE_COUNT is 2).
-		for(int i = 0; i < 2; i++) {
+		// Two upgrade slots, matching UPGRADE_PLAYER and UPGRADE_DICE.
+		for(int i = 0; i < UPGRADE_COUNT; i++) {
 			keys.Add(UpgradeLevel.GetKey(i));
 		}
 
@@ -200,7 +200,7 @@ public class UserData
 	/// Key patterns take a two-digit index, e.g. index 3 gives "key_user_upgrade_level_03"; the
 	/// constructor builds the sync list from the same patterns.
 	/// </summary>
-	public UserDataManager._Int									UpgradeLevel = new UserDataManager._Int("key_user_upgrade_level_{0:00}", 0);
+	public UserDataManager._Int									UpgradeLevel = new UserDataManager._Int(KEY_UPGRADE_LEVEL, 0);
 	public const int UPGRADE_PLAYER								= 0;
 	public const int UPGRADE_DICE								= 1;
 	public const int UPGRADE_COUNT								= 2;
@@ -228,7 +228,7 @@ public class UserData
 	public const int TUTORIAL_BUILDING_INCOME					= 8;
 	public const int TUTORIAL_COUNT								= 9;
 
-	public UserDataManager._Bool								Tutorials = new UserDataManager._Bool("key_user_tutorials_{0:00}", false);
+	public UserDataManager._Bool								Tutorials = new UserDataManager._Bool(KEY_TUTORIALS, false);
 
 	private const string KEY_TUTORIALS							= "key_user_tutorials_{0:00}";
 	#endregion
@@ -243,17 +243,17 @@ public class UserData
 	public const string KEY_BUILDING_LEVEL						= "key_user_building_level{0:00}";
 	public const string KEY_BUILDING_INCOME						= "key_user_building_income{0:00}";
 
-	public UserDataManager._Int									BuildingFloor = new UserDataManager._Int("key_user_building_floor{0:00}", 0);
-	public UserDataManager._Int									BuildingLevel = new UserDataManager._Int("key_user_building_level{0:00}", 0);
-	public UserDataManager._Long								BuildingIncome = new UserDataManager._Long("key_user_building_income{0:00}", 0);
+	public UserDataManager._Int									BuildingFloor = new UserDataManager._Int(KEY_BUILDING_FLOOR, 0);
+	public UserDataManager._Int									BuildingLevel = new UserDataManager._Int(KEY_BUILDING_LEVEL, 0);
+	public UserDataManager._Long								BuildingIncome = new UserDataManager._Long(KEY_BUILDING_INCOME, 0);
 	#endregion
 
 	#region Mission
 	public const string KEY_MISSION								= "key_user_mission_{0:00}";
 	public const string KEY_MISSION_COMPLETE					= "key_user_mission_complete_{0:00}";
 
-	public UserDataManager._Int									Mission = new UserDataManager._Int("key_user_mission_{0:00}", 0);
-	public UserDataManager._Int									MissionComplete = new UserDataManager._Int("key_user_mission_complete_{0:00}", 0);
+	public UserDataManager._Int									Mission = new UserDataManager._Int(KEY_MISSION, 0);
+	public UserDataManager._Int									MissionComplete = new UserDataManager._Int(KEY_MISSION_COMPLETE, 0);
 	#endregion
 
 	#region Push
@@ -1195,8 +1195,8 @@ public class UserData
 		SSingleton<TimeManager>.Instance.Clear();
 		UserController.Clear();
 
-		// Scene 0 is loaded after all state is dropped, so loading starts from an empty user.
-		UnityEngine.SceneManagement.SceneManager.LoadScene(0);
+		// The loading scene is loaded after all state is dropped, so loading starts from an empty user.
+		UnityEngine.SceneManagement.SceneManager.LoadScene((int)Scene.Loading);
 	}
 
 	public void Login(int index)

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
 /// <summary>
-/// The back key closes the topmost open popup in a fixed order; on scene 0 it checks only the
+/// The back key closes the topmost open popup in a fixed order; on the loading scene it checks only the
 /// message and exit popups.
 /// </summary>
 public class AndroidBackButton: MonoBehaviour {
@@ -18,7 +18,7 @@ public class AndroidBackButton: MonoBehaviour {
 
 		    if (Input.GetKeyDown(KeyCode.Escape)) 
 			{
-				if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == 0)
+				if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scene.Loading)
 				{
 					if (MessagePopup.Instance.Visible)
 						MessagePopup.Instance.OnBtnCancel();
