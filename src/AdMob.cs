@@ -247,7 +247,7 @@ public class AdMob : SSingleton<AdMob>
 
     public void AddOnVideoLoaded(Action callback)
 	{
-		onVideoLoaded = (Action)Delegate.Combine(onVideoLoaded, callback);
+		onVideoLoaded += callback;
 	}
 
 	/// <summary>

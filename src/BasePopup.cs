@@ -23,7 +23,6 @@ public class BasePopup<T> : SSingleton<T> where T : MonoBehaviour
 
     public bool Visible
     {
-        private set { }
         get { return this.show; }
     }
 

@@ -100,11 +100,9 @@ public class BuildingPanel : SSingleton<BuildingPanel>, IEnhancedScrollerDelegat
     float incomeInterval;
     void Update()
     {
-        float deltaTime = Time.deltaTime;
-
         // Adds totalIncome once per whole second; the remainder carries over so a slow frame
         // doesn't drop time.
-        incomeInterval += deltaTime;
+        incomeInterval += Time.deltaTime;
         if (incomeInterval >= 1f)
         {
             GamePanel.Instance.Score += totalIncome;

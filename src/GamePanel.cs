@@ -435,8 +435,7 @@ public class GamePanel : BasePanel
 	{
 		if(scoreTime > 0)
 		{
-			float deltaTime = Time.fixedDeltaTime;
-			scoreTime -= deltaTime;
+			scoreTime -= Time.fixedDeltaTime;
 			if(score < Score)
 			{
 				double diff = Score - score;

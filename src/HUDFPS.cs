@@ -28,9 +28,8 @@ public class HUDFPS : MonoBehaviour {
 		frames++;
 
 		if (timeleft <= 0.0) {
-			float FPS = accum / (float) frames;
-			string format = System.String.Format("{0:F2}", FPS);
-			txtFPS.text = format;
+			float FPS = accum / frames;
+			txtFPS.text = System.String.Format("{0:F2}", FPS);
 			// Below 10 fps shows red, from 10 up to 30 yellow, 30 and above green.
 			if (FPS < 10)
 				txtFPS.color = Color.red;

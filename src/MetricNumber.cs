@@ -22,7 +22,6 @@ public class MetricNumber
 	static public MetricNumber operator +(MetricNumber a, MetricNumber b)
 	{
 		// The sum returns the left operand unchanged; b is not used.
-		MetricNumber c = a;
-		return c;
+		return a;
 	}
 }

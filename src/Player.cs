@@ -96,7 +96,7 @@ public class Player : MonoBehaviour
     }
 
     /// <summary>
-    /// Steps one room per pip; the modulo wraps the index, so with 40 rooms index 39 plus one goes
+    /// Steps one room per pip; the modulo wraps the index, so with 24 rooms index 23 plus one goes
     /// to 0.
     /// </summary>
     protected IEnumerator AnimMove(UIRoom[] rooms, int dice)
@@ -112,8 +112,7 @@ public class Player : MonoBehaviour
             var after = rooms[(Position + 1) % GamePanel.ROOMS].transform.position;
             while (time < duration)
             {
-                var pos = Vector3.Lerp(before, after, time / duration);
-                tm.position = pos;
+                tm.position = Vector3.Lerp(before, after, time / duration);
                 yield return new WaitForFixedUpdate();
                 time += Time.fixedDeltaTime;
             }

@@ -31,7 +31,6 @@ public class ShopPopup : BasePopup<ShopPopup>, IEnhancedScrollerDelegate
 	private int iType;
 	public static string[] ITEMS = new string[] { "towerkings_gem_30", "towerkings_gem_55", "towerkings_gem_120", "towerkings_gem_390", "towerkings_gem_700", "towerkings_gem_1499" };
 	public static string[] ITEMS_MONEY = new string[] { "towerkings_money_100000", "towerkings_money_1000000" };
-	private static BillingManager.OnPurchased kk = null;
 	public static bool IsBuying { get; set; }
 
 	protected override void Start()
@@ -117,14 +116,14 @@ public class ShopPopup : BasePopup<ShopPopup>, IEnhancedScrollerDelegate
 
 				// The button is re-enabled only while still disabled, so the label is not
 				// rewritten every tick.
-				if (!close && !((Button)itemMoney[0].btnBuy).interactable)
+				if (!close && !itemMoney[0].btnBuy.interactable)
 				{
-					((Button)itemMoney[0].btnBuy).interactable = OneWaySDK.IsReady();
+					itemMoney[0].btnBuy.interactable = OneWaySDK.IsReady();
 					itemMoney[0].txtPrice.text = GoogleDocsLocalization.Instance.Get("get_reward");
 				}
 				else if (close)
 				{
-					((Button)itemMoney[0].btnBuy).interactable = false;
+					itemMoney[0].btnBuy.interactable = false;
 					// Shows the time left; diff is clamped at zero so a time earlier than the
 					// stored one cannot exceed the full interval.
 					itemMoney[0].txtPrice.text = TimeManager.ToString(AD_BONUS_GEM_INTERVAL - (long)Mathf.Max(0, diff), TimeManager.TimeFormat.MS);
@@ -141,7 +140,7 @@ public class ShopPopup : BasePopup<ShopPopup>, IEnhancedScrollerDelegate
 				}
 				else
 					itemMoney[0].txtPrice.text += ".";
-				((Button)itemMoney[0].btnBuy).interactable = false;
+				itemMoney[0].btnBuy.interactable = false;
 			}
 		});
 	}

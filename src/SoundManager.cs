@@ -52,7 +52,7 @@ public class SoundManager : SSingleton<SoundManager>, ISerializationCallbackRece
         }
         get
         {
-            return (NGUITools.soundVolume == 0) ? true : false;
+            return NGUITools.soundVolume == 0;
         }
     }
 

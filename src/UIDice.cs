@@ -47,7 +47,6 @@ public class UIDice : MonoBehaviour
 
     private float sleeping = 0f;
 
-    static Player.PlayerHandler ko = null;
 
     protected void Awake()
     {

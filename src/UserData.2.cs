@@ -333,7 +333,7 @@ public class UserData
 	/// <summary>
 	/// 유저 ID.
 	/// </summary>
-	/// <value>The I.</value>
+	/// <value>The ID.</value>
 	public string ID
 	{
 		get
@@ -393,7 +393,7 @@ public class UserData
 	/// <summary>
 	/// facebook user id.
 	/// </summary>
-	/// <value>The facebook I.</value>
+	/// <value>The Facebook ID.</value>
 	public string FacebookID
 	{
 		get
@@ -409,7 +409,7 @@ public class UserData
 	/// <summary>
 	/// google user id.
 	/// </summary>
-	/// <value>The google I.</value>
+	/// <value>The Google ID.</value>
 	public string GoogleID
 	{
 		get
@@ -612,7 +612,7 @@ public class UserData
 	/// <summary>
 	/// 마지막으로 PVP All-In 시간.
 	/// </summary>
-	/// <value>The daily time.</value>
+	/// <value>The PVP all-in time.</value>
 	public long PVPAllInTime
 	{
 		get
@@ -758,7 +758,7 @@ public class UserData
 	/// <summary>
 	/// 일일 보상 받기 푸시 ID.
 	/// </summary>
-	/// <value>The push identifier rolls.</value>
+	/// <value>The push identifier daily.</value>
 	public int PushIdDaily
 	{
 		get
@@ -1054,7 +1054,7 @@ public class UserData
 	/// <summary>
 	/// Gets or sets the roll5 ad count.
 	/// </summary>
-	/// <value>The roll ad count.</value>
+	/// <value>The roll5 ad count.</value>
 	public int Roll5AdCount
 	{
 		get

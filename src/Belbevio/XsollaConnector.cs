@@ -185,7 +185,7 @@ namespace Belbevio
 				_vc.price_ = float.Parse(N["packets"][default_currency_][i]["price"].Value);
 				_vc.enabled_ = System.Convert.ToBoolean(N["packets"][default_currency_][i]["enabled"].Value);
 				Debug.Log(_vc.enabled_);
-				vc_packages_.Add((string)N["packets"][default_currency_][i]["sku"],
+				vc_packages_.Add(N["packets"][default_currency_][i]["sku"],
 				                 _vc);
 			}
 		}
