@@ -64,7 +64,7 @@ namespace Belbevio
 		}
 		//////////////////////
 		public Dictionary<string,Transaction> transactions_ = new Dictionary<string,Transaction> ();
-		public Dictionary<string,XsolloaVirtualCurrencyPackage> vc_packages_ = new Dictionary<string, XsolloaVirtualCurrencyPackage>();
+		public Dictionary<string,XsollaVirtualCurrencyPackage> vc_packages_ = new Dictionary<string, XsollaVirtualCurrencyPackage>();
 
 		//======================================
 		//Method
@@ -177,7 +177,7 @@ namespace Belbevio
 			for (int i=0;i<N["packets"][default_currency_].Count;i++)
 			{
 
-				XsolloaVirtualCurrencyPackage _vc = new XsolloaVirtualCurrencyPackage();
+				XsollaVirtualCurrencyPackage _vc = new XsollaVirtualCurrencyPackage();
 
 				
 				_vc.id_ = int.Parse(N["packets"][default_currency_][i]["id"].Value);
@@ -193,7 +193,7 @@ namespace Belbevio
 		//통합코인 패키지를 구매합니다.
 		public void OpenPaymentVirtualCurrencyPackage(string _sku)
 		{
-			XsolloaVirtualCurrencyPackage _package;
+			XsollaVirtualCurrencyPackage _package;
 			vc_packages_.TryGetValue(_sku, out _package);
 
 			if (_package == null)

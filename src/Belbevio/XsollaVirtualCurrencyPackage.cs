@@ -3,7 +3,7 @@ namespace Belbevio
 	/// <summary>
 	/// One virtual currency package of the project, as ParseVirtualCurrency reads it.
 	/// </summary>
-	public class XsolloaVirtualCurrencyPackage
+	public class XsollaVirtualCurrencyPackage
 	{
 		public int id_;
 		public int amount_;
