@@ -71,10 +71,10 @@ public static class Program
                 case "open":
                 case "close":
                     var panel = First(arg);
-                    var show = panel.GetType().GetMethod(words[0] == "open" ? "Show" : "Hide", Type.EmptyTypes)
+                    var method = panel.GetType().GetMethod(words[0] == "open" ? "Show" : "Hide", Type.EmptyTypes)
                         ?? (words[0] == "open" ? null : panel.GetType().GetMethod("OnBtnCancel", Type.EmptyTypes));
-                    if (show != null)
-                        show.Invoke(panel, null);
+                    if (method != null)
+                        method.Invoke(panel, null);
                     else
                         panel.gameObject.SetActive(words[0] == "open");
                     break;
@@ -263,7 +263,7 @@ public static class Program
         else if (g.GetComponent<Image>() is Image image && (image.sprite == null || image.sprite.name.Contains('_')))
             value = image.sprite == null ? "(shown)" : "[" + image.sprite.name + "]";
         for (var t = g.transform; value != null && t != null; t = t.parent)
-            if (t.GetComponent<CanvasGroup>() is CanvasGroup canvas && canvas.alpha == 0f)
+            if (t.GetComponent<CanvasGroup>() is CanvasGroup group && group.alpha == 0f)
                 return value + "(faded)";
         return value;
     }

@@ -81,8 +81,8 @@ public static class Scenes
         sound.Sound = SOUNDS.Concat(Enumerable.Range(1, 6).SelectMany(i => new[] { $"voice_dice_{i:00}", $"voice_dice_en_{i:00}" }))
             .Select(k => new SoundManager.SoundData(k, new AudioClip { name = k })).ToArray();
         // Sprites by key: the board's tile faces (GamePanel's tile codes) and the Building doc's icons and floors.
-        var rooms = (int[])typeof(GamePanel).GetField("TYPES", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        var keys = rooms.Select(t => $"room_{t:00}").Append("room_back").ToList();
+        var roomTypes = (int[])typeof(GamePanel).GetField("TYPES", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var keys = roomTypes.Select(t => $"room_{t:00}").Append("room_back").ToList();
         var buildings = new BuildingData();
         buildings.Init("Building");
         for (int i = 0; i < buildings.GetCount(); i++)
@@ -154,7 +154,7 @@ public static class Scenes
         Fill(building);
         building.prefab.txtPrice.transform.SetParent(building.prefab.imgLock.transform, false);
         Make<UISpriteAnimation>("Coins", building.particleCollect.transform).repeat = UITween.eRepeat.Loop;
-        // Hint hands and the league list wait hidden until the code shows them.
+        // Hint hands, the league list and the building panel's back button wait hidden until the code shows them.
         foreach (var hidden in game.imgHand.Concat(building.imgHand).Append(game.listLeague).Append(building.btnBack))
             hidden.SetActive(false);
 

@@ -605,9 +605,9 @@ namespace UnityEngine
             foreach (var c in src.comps)
                 if (!(c is Transform) && !c.destroyed)
                 {
-                    var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                    Attach(n, g);
-                    map[c] = n;
+                    var clone = (Component)Activator.CreateInstance(c.GetType(), true);
+                    Attach(clone, g);
+                    map[c] = clone;
                 }
             foreach (var child in src.tr.children)
                 CloneTree(child.go, g.tr, map);

@@ -1,4 +1,4 @@
-// Tests of the ad plug-ins' uses and the UI components (jobs 21-22).
+// Tests of the ad plug-ins' uses and the UI components.
 using System.Linq;
 using AssemblyCSharpMVpass;
 using Belbevio;
@@ -11,7 +11,7 @@ public class AdsUiTests : GameTest
     public AdsUiTests(Game game) : base(game) { }
 
     [Fact]
-    public void Job21_NativeBannerMvOneWayAds_XsollaInitFailsAndParsesPackages()
+    public void NativeBannerMvOneWayAds_XsollaInitFailsAndParsesPackages()
     {
         var banner = GamePanel.Instance.obj_mv_banner_;
         Assert.False(banner.gameObject.activeSelf);
@@ -54,7 +54,7 @@ public class AdsUiTests : GameTest
     }
 
     [Fact]
-    public void Job22_UiComponents()
+    public void UiComponents()
     {
         // Tweens: the mission dot grows once; the league hand's colour goes there and back.
         var dot = GamePanel.Instance.imgMisstionNoti;

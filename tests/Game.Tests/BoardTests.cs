@@ -1,4 +1,4 @@
-// Tests of the board: dice, recharge, league, ad bonus, ticket, pushes and fame (jobs 4-10).
+// Tests of the board: dice, recharge, league, ad bonus, ticket, pushes and fame.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -16,7 +16,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job04_PressReleaseMovesByFace_AutoRoll_NoRollsOpensShop()
+    public void PressReleaseMovesByFace_AutoRoll_NoRollsOpensShop()
     {
         User.Rolls = 10;
         int from = Player.Instance.Position;
@@ -50,7 +50,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job05_RollsRecharge_ChargeLabel_LocalPush_PushToggle()
+    public void RollsRecharge_ChargeLabel_LocalPush_PushToggle()
     {
         var pushes = AndroidNotificationManager.Instance;
         User.Rolls = User.RollsMax - 10;
@@ -76,7 +76,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job06_LeagueChoice_LimitMessage()
+    public void LeagueChoice_LimitMessage()
     {
         var panel = GamePanel.Instance;
         panel.Score = GamePanel.LEAGUE_LIMIT[2] - 1;
@@ -101,7 +101,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job07_AdBonusButton_AdPopupRewards()
+    public void AdBonusButton_AdPopupRewards()
     {
         var panel = GamePanel.Instance;
         User.Rolls = 5;
@@ -141,7 +141,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job08_TicketUnpaidGrantsNothing_PaidGivesDailyGems()
+    public void TicketUnpaidGrantsNothing_PaidGivesDailyGems()
     {
         var panel = GamePanel.Instance;
         User.BoughtTicket30Days = User.BoughtTicket30DaysExpire = 0;
@@ -166,7 +166,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job09_PushDataGrantsGemsAndRolls()
+    public void PushDataGrantsGemsAndRolls()
     {
         int gem = User.Gem, rolls = User.Rolls;
         OneSignal.Deliver(new Dictionary<string, object> { { "gem", "4" }, { "roll", 6 } });
@@ -185,7 +185,7 @@ public class BoardTests : GameTest
     }
 
     [Fact]
-    public void Job10_FameAtMoneyCeiling()
+    public void FameAtMoneyCeiling()
     {
         int fame = User.Fame;
         GamePanel.Instance.Score = 1e300;

@@ -1,4 +1,4 @@
-// Tests of the buildings and the battle (jobs 11-12).
+// Tests of the buildings and the battle.
 using System.Linq;
 using SoldeFen;
 using UnityEngine;
@@ -9,7 +9,7 @@ public class BuildingBattleTests : GameTest
     public BuildingBattleTests(Game game) : base(game) { }
 
     [Fact]
-    public void Job11_BuildFloors_Complete_Upgrade_IncomeCollect_Browse()
+    public void BuildFloors_Complete_Upgrade_IncomeCollect_Browse()
     {
         var panel = BuildingPanel.Instance;
         int b = User.BuildingCount;
@@ -94,7 +94,7 @@ public class BuildingBattleTests : GameTest
     }
 
     [Fact]
-    public void Job12_Battle_BetPickWinLose_AllIn_LossPopupAdHalfGemsFull()
+    public void Battle_BetPickWinLose_AllIn_LossPopupAdHalfGemsFull()
     {
         var pvp = PVPPanel.Instance;
         var panel = GamePanel.Instance;

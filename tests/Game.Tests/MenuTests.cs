@@ -1,4 +1,4 @@
-// Tests of the menus: shop, missions, ranking, profile, options, coupon, exit and chat (jobs 13-20).
+// Tests of the menus: shop, missions, ranking, profile, options, coupon, exit and chat.
 using System.IO;
 using System.Linq;
 using SoldeFen;
@@ -10,7 +10,7 @@ public class MenuTests : GameTest
     public MenuTests(Game game) : base(game) { }
 
     [Fact]
-    public void Job13_ShopTabs_BuyWithGems_GemForAdCooldown_GemPackBilling()
+    public void ShopTabs_BuyWithGems_GemForAdCooldown_GemPackBilling()
     {
         var shop = ShopPopup.Instance;
         var items = shop.tmItems.GetComponentsInChildren<UIShopItem>(true);
@@ -70,7 +70,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job14_MissionList_ProgressClaim_ActionMissions_DailyTime_Dot()
+    public void MissionList_ProgressClaim_ActionMissions_DailyTime_Dot()
     {
         var popup = MissionPopup.Instance;
         User.Mission[11] = User.MissionComplete[10] = 0;
@@ -119,7 +119,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job15_RankingTabsFromServer()
+    public void RankingTabsFromServer()
     {
         var go = Find<RankingPanel>().gameObject;
         go.SetActive(true);
@@ -144,7 +144,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job16_Profile_ShareRecordScreenshot_ShareGame()
+    public void Profile_ShareRecordScreenshot_ShareGame()
     {
         User.PVPWin = 3;
         User.PVPTotal = 4;
@@ -174,7 +174,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job17_Options()
+    public void Options_MusicSound_ReviewCommunityBoards_Coupon()
     {
         var options = OptionPopup.Instance;
         options.Show();
@@ -204,7 +204,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job18_CouponServerCheckRewardsOnce()
+    public void CouponServerCheckRewardsOnce()
     {
         var coupon = CouponPopup.Instance;
         coupon.Show();
@@ -229,7 +229,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job19_ExitPopupAndBackKey()
+    public void ExitPopupAndBackKey()
     {
         Engine.PressKey(KeyCode.Escape);
         Run(0.1f);
@@ -260,7 +260,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void Job20_ChatNicknameAndMessages()
+    public void ChatNicknameAndMessages()
     {
         string name = User.Name;
         var chat = ChatPanel.Instance;

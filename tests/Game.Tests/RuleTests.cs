@@ -1,4 +1,4 @@
-// Tests of the rules, branches and error paths the jobs rest on.
+// Tests of the rules, branches and error paths the game rests on.
 using System.Linq;
 using SoldeFen;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Tests of the start, the sign-ins and the save (jobs 1-3).
+// Tests of the start, the sign-ins and the save.
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -8,7 +8,7 @@ public class StartTests : GameTest
     public StartTests(Game game) : base(game) { }
 
     [Fact]
-    public void Job01_SplashLoadingVersionGuestBoard_OfflineRetries()
+    public void SplashLoadingVersionGuestBoard_OfflineRetries()
     {
         Assert.True(game.LoadingAt >= 2f);
         Assert.Equal(Text("message_network_unreachable"), game.OfflineMessage);
@@ -22,7 +22,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void Job02_GoogleSignInInOptions_AccountCheck_LogoutAndLoadingButton()
+    public void GoogleSignInInOptions_AccountCheck_LogoutAndLoadingButton()
     {
         string id = User.ID;
         var board = GamePanel.Instance;
@@ -74,7 +74,7 @@ public class StartTests : GameTest
     }
 
     [Fact]
-    public void Job03_DataSentWithUpdate_RestoredAtLogin()
+    public void DataSentWithUpdate_RestoredAtLogin()
     {
         string id = User.ID;
         int type = User.LoginType, gem = User.Gem + 7;
